@@ -2,7 +2,6 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using Elrozo.RuleCheck.CheckHelper;
 using Elrozo.RuleCheck.XJRuleCheck;
-using Elrozo.RuleCheck.YCLCheck;
 using NetTopologySuite.Geometries;
 using System;
 using System.Collections.Generic;

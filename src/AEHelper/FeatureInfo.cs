@@ -682,6 +682,26 @@ namespace Elrozo.RuleCheck.AEHelper
                 schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
+
+        /// <summary>
+        /// 重命名要素类
+        /// </summary>
+        /// <param name="newName"></param>
+        /// <returns></returns>
+        public bool RenameFeatureClass(string newName)
+        {
+            try
+            {
+                IDataset dataset = FeatureClass as IDataset;
+                if (dataset == null || !dataset.CanRename()) return false;
+                dataset.Rename(newName);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
         #endregion
 
         /// <summary>

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using KGIS.Framework.AE;
 
 namespace Elrozo.RuleCheck.CheckHelper
 {

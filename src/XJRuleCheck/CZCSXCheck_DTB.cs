@@ -3,8 +3,6 @@ using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using Elrozo.RuleCheck.CheckHelper;
-using Elrozo.RuleCheck.Entity;
-using Elrozo.RuleCheck.Into;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,7 +1,6 @@
 using Elrozo.RuleCheck.AEHelper;
 using Elrozo.RuleCheck.CheckHelper;
 using Elrozo.RuleCheck.XJRuleCheck;
-using TALDAVEL.Framework.Platform.DataConvertTool;
 using System;
 using System.Collections.Generic;
 using System.IO;

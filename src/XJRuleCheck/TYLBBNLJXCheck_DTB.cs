@@ -5,9 +5,7 @@ using System.Linq;
 using ESRI.ArcGIS.Geodatabase;
 using Elrozo.PluginServiceInterface;
 using Elrozo.RuleCheck.CheckHelper;
-using KGIS.Framework.DBOperator;
 using Elrozo.RuleCheck;
-using KGIS.Framework.Platform;
 
 namespace Elrozo.RuleCheck.XJRuleCheck
 {
