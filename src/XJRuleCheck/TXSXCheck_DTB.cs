@@ -23,7 +23,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         /// as SX002, TX028 and TX029, do not run through these entry points.
         /// </summary>
         private List<string> ruleMethodNames = new List<string> { 
-            "TX001", "TX002", "TXSXJC", "BSM001", "TX012", "TX02X", "TX990", "TX022", "TX002"
+            "TX001", "TX002", "TXSXJC", "BSM001", "TX012", "TX02X", "TX990", "TX022"
             };
 
         private string dataSetName = "TDBZSJJ";
