@@ -23,8 +23,8 @@ namespace Elrozo.RuleCheck
             //人工检查规则
             "DDTC301","DDTC302","DDTC303","DDTC304","DL301","DL302","DL303",
             "GD301","GD302","GD303","GD304","GD305","SX301","SX302","SX303","JSYD301",
-            "JSYD302","JSYD303","QT301","QT302","MS001","JW001","BB001","BB002","QT303",
-            "DDTC305","DDTC306","HCD001"
+            "JSYD302","JSYD303","QT301","QT302","MS001","JW001","BB001","BB002",
+            "DDTC305","DDTC306","HCD001","QT303"
         };
         #region 上交版的重写重载方法
 
