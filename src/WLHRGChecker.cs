@@ -148,24 +148,6 @@ namespace Elrozo.RuleCheck
                             "in ('0101','0102','0103') and (ddtcbz is null or ddtcbz='') and (zzsxdm<>'WG' or zzsxdm is null) " +
                         "group by a.bsm,a.tbmj HAVING sum(TBBGMJ)>200 or sum(TBBGMJ)/a.tbmj>=0.5";
 
-            try
-            {
-                // This query replaces the text built above. The assignment stays inside the try,
-                // so the second query below always runs with this text.
-                sql = "SELECT BSM FROM DTBDLTBGX A LEFT JOIN (SELECT " +
-                      "BGHTBBSM,SUM(TBBGMJ) AS BGMJ FROM DTBDLTBGXGC " +
-                      "WHERE ((BGQDLBM='0102' OR  BGQDLBM='0103') " +
-                      "AND BGHDLBM='0101') OR (BGQDLBM='0103' AND BGHDLBM='0102') " +
-                      "GROUP BY BGHTBBSM ) B ON A.BSM=B.BGHTBBSM " +
-                      "WHERE  A.BSM='" + _bgfwbsm + "' and ((A.DDTCBZ NOT IN ('1301','1302','1303','1304','1306','1307','1308') " +
-                      "OR DDTCBZ IS NULL) OR A.DDTCBZ IS NULL) AND  A.ZZSXDM<>'WG' AND A.DLBM IN (" + DLParams.gd_dlbms + ") AND  (B.BGMJ/A.TBMJ>0.3 OR B.BGMJ>2000)";
-
-                DataTable dtNum = SQLiteDBOperate.Instance.ExceDataTable(_dbpath, sql, "");
-            }
-            catch (Exception)
-            {
-            }
-
             // A failure here is not caught in this method. It reaches CheckDL, which returns null.
             DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(_dbpath, sql, "");
 

@@ -58,8 +58,7 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Theory]
-        // KZST001 runs the GD301 query (the KZST text it builds is overwritten), so the upgrade parcel P4 gets KZST001.
-        [InlineData(null, "P1:DDTC301/ P2:MS001/ P3:HCD001/ P4:KZST001/CZC302 P5:QT303/CZ001 P6:QT303/")]
+        [InlineData(null, "P1:DDTC301/ P2:MS001/ P3:HCD001/ P4:GD301/CZC302 P5:QT303/CZ001 P6:QT303/")]
         // The run follows the rule list's order, not the filter's; a filter without QT303 can leave a parcel with null.
         [InlineData("QT303,MS001,CZC302", "P1:MS001/ P2:MS001/ P3:QT303/ P4:QT303/CZC302 P5:QT303/ P6:QT303/")]
         [InlineData("HCD001,NOSUCH", "P1:/ P2:/ P3:HCD001/ P4:/ P5:/ P6:/")]
