@@ -49,19 +49,56 @@ namespace ESRI.ArcGIS.Geometry
 
         private static NtsGeometry PolygonToNts(List<RingClass> parts)
         {
-            var rings = parts.Select(ToRing).Where(r => r != null).ToList();
-            if (rings.Count == 0) return Factory.CreatePolygon();
-            // Largest rings first; a ring inside an earlier shell (and not inside one of its holes) is a hole.
-            var ordered = rings.OrderByDescending(r => System.Math.Abs(NetTopologySuite.Algorithm.Area.OfRingSigned(r.CoordinateSequence))).ToList();
-            var shells = new List<(LinearRing shell, Polygon test, List<LinearRing> holes)>();
-            foreach (var ring in ordered)
-            {
-                var owner = shells.FirstOrDefault(s => s.test.Contains(ring.InteriorPoint) && !s.holes.Any(h => Factory.CreatePolygon(h).Contains(ring.InteriorPoint)));
-                if (owner.shell != null) owner.holes.Add(ring);
-                else shells.Add((ring, Factory.CreatePolygon(ring), new List<LinearRing>()));
-            }
-            var polygons = shells.Select(s => Factory.CreatePolygon(s.shell, s.holes.ToArray())).ToArray();
+            var polygons = GroupRings(parts).Select(g => Factory.CreatePolygon(g.Shell, g.Holes.Select(h => h.Ring).ToArray())).ToArray();
+            if (polygons.Length == 0) return Factory.CreatePolygon();
             return polygons.Length == 1 ? (NtsGeometry)polygons[0] : Factory.CreateMultiPolygon(polygons);
+        }
+
+        internal sealed class RingGroup
+        {
+            public RingClass Part; public LinearRing Shell;
+            public readonly List<(RingClass Part, LinearRing Ring)> Holes = new List<(RingClass, LinearRing)>();
+        }
+
+        /// <summary>
+        /// The rings of a polygon grouped into exterior rings with their holes, by containment: largest rings first;
+        /// a ring inside an earlier exterior ring (and not inside one of its holes) is a hole of it. Degenerate rings
+        /// (fewer than three distinct vertices) are left out.
+        /// </summary>
+        internal static List<RingGroup> GroupRings(IEnumerable<RingClass> parts)
+        {
+            var rings = parts.Select(p => (Part: p, Ring: ToRing(p))).Where(r => r.Ring != null)
+                .OrderByDescending(r => System.Math.Abs(NetTopologySuite.Algorithm.Area.OfRingSigned(r.Ring.CoordinateSequence))).ToList();
+            var groups = new List<RingGroup>();
+            foreach (var (part, ring) in rings)
+            {
+                Coordinate inside = InsidePoint(ring);
+                var owner = groups.FirstOrDefault(g => NetTopologySuite.Algorithm.PointLocation.IsInRing(inside, g.Shell.Coordinates)
+                    && !g.Holes.Any(h => NetTopologySuite.Algorithm.PointLocation.IsInRing(inside, h.Ring.Coordinates)));
+                if (owner != null) owner.Holes.Add((part, ring));
+                else groups.Add(new RingGroup { Part = part, Shell = ring });
+            }
+            return groups;
+        }
+
+        private static Coordinate InsidePoint(LinearRing ring)
+        {
+            try { var p = Factory.CreatePolygon(ring).InteriorPoint; if (!p.IsEmpty) return p.Coordinate; }
+            catch (System.Exception) { }
+            return ring.GetCoordinateN(0);
+        }
+
+        /// <summary>The stand-in type for a NetTopologySuite geometry (as WKB and overlay results are read back).</summary>
+        internal static esriGeometryType TypeOf(NtsGeometry g)
+        {
+            switch (g)
+            {
+                case NetTopologySuite.Geometries.Point _: return esriGeometryType.esriGeometryPoint;
+                case MultiPoint _: return esriGeometryType.esriGeometryMultipoint;
+                case LineString _: case MultiLineString _: return esriGeometryType.esriGeometryPolyline;
+                case Polygon _: case MultiPolygon _: return esriGeometryType.esriGeometryPolygon;
+                default: return esriGeometryType.esriGeometryBag;
+            }
         }
 
         private static IPoint Point(Coordinate c, ISpatialReference sr) => new PointClass { X = c.X, Y = c.Y, SpatialReference = sr };
@@ -90,6 +127,10 @@ namespace ESRI.ArcGIS.Geometry
                     var mp = new MultipointClass { SpatialReference = sr };
                     foreach (var p in parts.OfType<NetTopologySuite.Geometries.Point>().Where(p => !p.IsEmpty)) mp.Points.Add(Point(p.Coordinate, sr));
                     return mp;
+                case esriGeometryType.esriGeometryBag:
+                    var bag = new GeometryBagClass { SpatialReference = sr };
+                    foreach (var g in parts.Where(g => !g.IsEmpty)) bag.Items.Add(FromNts(g, TypeOf(g), sr));
+                    return bag;
                 case esriGeometryType.esriGeometryPolyline:
                     var line = new PolylineClass { SpatialReference = sr };
                     foreach (var l in parts.OfType<LineString>().Where(l => !l.IsEmpty))
