@@ -607,7 +607,7 @@ namespace ESRI.ArcGIS.Geometry
         public override bool IsEmpty => Items.Count == 0;
         public override void SetEmpty() { Items.Clear(); }
         public override IClone Clone() { var c = new GeometryBagClass { SpatialReference = SpatialReference }; c.Items.AddRange(Items.Select(g => (IGeometry)((IClone)g).Clone())); return c; }
-        public override void Project(ISpatialReference newReferenceSystem) { foreach (var g in Items) g.Project(newReferenceSystem); base.Project(newReferenceSystem); }
+        internal override IEnumerable<IGeometry> Children => Items;
         public int GeometryCount => Items.Count;
         public IGeometry get_Geometry(int index) => Items[index];
         public IndexedProperty<IGeometry> Geometry => new IndexedProperty<IGeometry>(get_Geometry);
