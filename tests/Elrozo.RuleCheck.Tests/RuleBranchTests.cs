@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Elrozo.RuleCheck.XJRuleCheck;
+using ESRI.ArcGIS.Geodatabase;
+using Xunit;
+using static Elrozo.RuleCheck.Tests.RulePackage;
+
+namespace Elrozo.RuleCheck.Tests
+{
+    public class RuleBranchTests
+    {
+        static List<Tuple<string>> Rules(params string[] names) => names.Select(n => new Tuple<string>(n)).ToList();
+
+        static double[] Shift(double dx, params double[] ring) => ring.Select((v, i) => i % 2 == 0 ? v + dx : v).ToArray();
+
+        [Fact]
+        public void TXSXJC_reports_density_area_and_angle_sub_codes_by_their_thresholds()
+        {
+            var circle = Enumerable.Range(0, 301).Select(i => i % 300 * Math.PI / 150).SelectMany(a => new[] { 20 - 20 * Math.Cos(a), 20 * Math.Sin(a) }).ToArray();
+            var sharp = new double[] { 0, 0, 60, 8, 60, 0, 0, 0 };    // 7.6 degrees at the origin
+            var p = new RulePackage();
+            p.Parcel("OK", Rect(0, 0, 40))                              // the first row picks the zone
+             .Parcel("SPARSE", Rect(100, 0, 100))                       // 100 m between vertices: TX003
+             .Parcel("DENSE", Shift(300, circle))                       // 0.42 m between vertices: TX003
+             .Parcel("SHARP", Shift(400, sharp))                        // TX010
+             .Parcel("NARROW", Shift(500, 0, 0, 60, 15, 60, 0, 0, 0))   // 14 degrees: TX101
+             .Parcel("TOWN", Shift(600, sharp), "0101", T, ("CZCTBBH", "C1")) // town parcels skip the angle checks
+             .Parcel("SMALL", Rect(700, 0, 5))                          // 25 m2: TX005
+             .Parcel("TTQ", Rect(800, 0, 5), "0101", T, ("DDTCBZ", "1303"), ("DDTCMC", "推土区")) // TX105
+             .Parcel("TINY", Rect(900, 0, 3))                           // 9 m2, area/length 0.75: TX005, TX005A, TX102
+             .Parcel("STRIP", Rect(1000, 0, 120, 0.3))                  // area/length 0.15: TX011
+             .Parcel("BAND", Rect(1200, 0, 60, 1.5))                    // area/length 0.73: TX102
+             .Parcel("ROAD", Rect(1300, 0, 120, 0.3), "1001")           // roads may be narrow
+             .Parcel("NINE", Rect(1500, 0, 3), "9903");                 // 99 codes skip every check
+            Assert.Equal(new[] { "TX003:DENSE", "TX003:SPARSE", "TX005:SMALL", "TX005:TINY", "TX005A:TINY", "TX010:SHARP",
+                    "TX011:STRIP", "TX101:NARROW", "TX102:BAND", "TX102:TINY", "TX105:TTQ" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, new Dictionary<string, IFeatureClass>(), RuleType.图形属性规范性检查, Rules("TXSXJC"))));
+        }
+
+        [Fact]
+        public void HFSX_compares_the_share_inside_GDHFSX_with_the_threshold_of_each_restoration_attribute()
+        {
+            var p = new RulePackage();
+            var parts = new List<(double[], string)>();
+            var cases = new (string bsm, string dlbm, string zzsxdm, double[] shares)[]
+            {
+                ("J50", "0201", "JKHF", new[] { 0.5 }),           // < 0.8: HFSX001
+                ("J85", "0201", "JKHF", new[] { 0.5, 0.35 }),     // 0.8 - 0.9, two features united: HFSX004
+                ("J95", "0201", "JKHF", new[] { 0.95 }),
+                ("G30", "0404", "GCHF", new[] { 0.3 }),           // < 0.4: HFSX002
+                ("G50", "0404", "GCHF", new[] { 0.5 }),
+                ("N60", "0201", "", new[] { 0.6 }),               // unmarked but > 0.5 inside: HFSX003
+                ("N40", "0201", "", new[] { 0.4 }),
+                ("F00", "0101", "JKHF", new double[0]),           // not a class HFSX looks at
+            };
+            for (int i = 0; i < cases.Length; i++)
+            {
+                var (bsm, dlbm, zzsxdm, shares) = cases[i];
+                p.Parcel(bsm, Rect(i * 100, 0, 40), dlbm, T, ("ZZSXDM", zzsxdm));
+                double x = i * 100;
+                foreach (var s in shares) { parts.Add((Rect(x, 0, 40 * s, 40), zzsxdm)); x += 40 * s; }
+            }
+            p.Layer("GDHFSX", "ZZSXDM", Zone, parts.ToArray());
+            Assert.Equal(new[] { "HFSX001:J50", "HFSX002:G30", "HFSX003:N60", "HFSX004:J85" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, Rules("HFSX"))));
+        }
+
+        [Fact]
+        public void DDTC20X_weighs_the_parts_inside_and_outside_NYZXMTB_against_200_m2()
+        {
+            var p = new RulePackage();
+            p.Parcel("IN", Rect(0, 0, 40), "0201", T, ("DDTCBZ", "1302"))          // 800 m2 inside: GFBQ201
+             .Parcel("IN0601", Rect(100, 0, 40), "0601", T, ("DDTCBZ", "1302"))    // industrial land may lie inside
+             .Parcel("EDGE", Rect(200, 0, 40), "0201", T, ("DDTCBZ", "1302"))      // 160 m2 inside
+             .Parcel("OUT", Rect(300, 0, 40), "0201", T, ("DDTCBZ", "1302"))       // project 1200 m2 beyond: GFBQ202
+             .Parcel("OUT0204", Rect(400, 0, 40), "0204", T, ("DDTCBZ", "1302"))   // 0204 is on the list
+             .Parcel("TTQ", Rect(500, 0, 40), "0601", T, ("DDTCBZ", "1303"))       // 800 m2 outside: TTQ203
+             .Parcel("TTQIN", Rect(600, 0, 40), "0601", T, ("DDTCBZ", "1303"))
+             .Parcel("TTQ01", Rect(700, 0, 40), "0101", T, ("DDTCBZ", "1303"));    // not construction land
+            p.Layer("NYZXMTB", null, Zone, (Rect(0, 0, 20, 40), null), (Rect(100, 0, 20, 40), null), (Rect(200, 0, 4, 40), null),
+                (Rect(270, 0, 34, 40), null), (Rect(370, 0, 34, 40), null), (Rect(500, 0, 20, 40), null), (Rect(600, 0, 40), null));
+            p.Layer("JC_DLTB", "DLBM", Zone, (Rect(-50, -50, 900, 150), "0101"));
+            Assert.Equal(new[] { "GFBQ201:IN", "GFBQ202:OUT", "TTQ203:TTQ" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, Rules("DDTC20X"))));
+        }
+    }
+}
