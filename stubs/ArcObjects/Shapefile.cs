@@ -1,0 +1,160 @@
+// Stand-in for ArcObjects' shapefile workspace: a folder of .shp/.dbf/.prj files, read and written with
+// NetTopologySuite.IO.Esri.Shapefile. On opening, each shapefile is loaded into an in-memory SQLite database (so where
+// clauses run in SQLite, as in the other workspaces); after every change a class is written back to its files.
+// OIDs are FID from 0; the .prj gives the spatial reference by its EPSG authority or, failing that, by the name of a
+// CGCS2000 system (4490, 4513-4554); the .prj written is Esri WKT for CGCS2000 systems, with the EPSG authority.
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ESRI.ArcGIS.Geometry;
+using NetTopologySuite.IO.Esri;
+using NetTopologySuite.IO.Esri.Dbf;
+using NetTopologySuite.IO.Esri.Dbf.Fields;
+using NetTopologySuite.IO.Esri.Shapefiles.Writers;
+
+namespace ESRI.ArcGIS.Geodatabase
+{
+    internal sealed class ShapefileWorkspace : SqliteWorkspace
+    {
+        private readonly SQLiteConnection memory;
+        private readonly bool loading;
+
+        public ShapefileWorkspace(string folder, IWorkspaceFactory factory) : base(":memory:", folder, factory)
+        {
+            memory = new SQLiteConnection("Data Source=:memory:");
+            memory.Open();
+            EnsureSchema();
+            loading = true;
+            foreach (var shp in Directory.GetFiles(folder, "*.shp").OrderBy(f => f, StringComparer.Ordinal)) Import(shp);
+            loading = false;
+        }
+
+        protected override SQLiteConnection Persistent => memory;
+
+        private static readonly Dictionary<ShapeType, esriGeometryType> Types = new Dictionary<ShapeType, esriGeometryType>
+        {
+            { ShapeType.Point, esriGeometryType.esriGeometryPoint }, { ShapeType.MultiPoint, esriGeometryType.esriGeometryMultipoint },
+            { ShapeType.PolyLine, esriGeometryType.esriGeometryPolyline }, { ShapeType.Polygon, esriGeometryType.esriGeometryPolygon }
+        };
+
+        private void Import(string shp)
+        {
+            using (var reader = Shapefile.OpenRead(shp))
+            {
+                string type = reader.ShapeType.ToString();
+                var shapeType = Types.Where(t => type.StartsWith(t.Key.ToString(), StringComparison.Ordinal)).Select(t => t.Value).LastOrDefault();
+                if (shapeType == esriGeometryType.esriGeometryNull) return;
+                var sr = Gdb.SpatialReference(Wkid(reader.Projection));
+                var fields = new FieldsClass();
+                fields.AddField(new FieldClass { Name_2 = "FID", Type_2 = esriFieldType.esriFieldTypeOID });
+                fields.AddField(new FieldClass
+                {
+                    Name_2 = "Shape", Type_2 = esriFieldType.esriFieldTypeGeometry,
+                    GeometryDef_2 = new GeometryDefClass { GeometryType_2 = shapeType, SpatialReference_2 = sr }
+                });
+                foreach (var f in reader.Fields)
+                    fields.AddField(new FieldClass { Name_2 = f.Name, Type_2 = FieldType(f), Length_2 = f.Length });
+                var table = CreateClass(Path.GetFileNameWithoutExtension(shp), fields, null, null, true);
+                int fid = 0;
+                while (reader.Read(out bool deleted))
+                {
+                    if (deleted) continue;
+                    var shape = reader.Geometry == null || reader.Geometry.IsEmpty ? null : NtsBridge.FromNts(reader.Geometry, shapeType, sr);
+                    var values = new object[] { null, shape }.Concat(reader.Fields.Select(f => f.Value)).ToArray();
+                    table.Write(memory, fid++, i => values[i], insert: true);
+                }
+            }
+        }
+
+        private static esriFieldType FieldType(DbfField f)
+        {
+            switch (f.FieldType)
+            {
+                case DbfType.Numeric: return f.NumericScale == 0 && f.Length <= 9 ? esriFieldType.esriFieldTypeInteger : esriFieldType.esriFieldTypeDouble;
+                case DbfType.Float: return esriFieldType.esriFieldTypeDouble;
+                case DbfType.Date: return esriFieldType.esriFieldTypeDate;
+                case DbfType.Logical: return esriFieldType.esriFieldTypeSmallInteger;
+                default: return esriFieldType.esriFieldTypeString;
+            }
+        }
+
+        internal override void Changed(GdbTable table)
+        {
+            if (loading || !(table is GdbFeatureClass fc)) return;
+            var dbf = new List<DbfField>();
+            var columns = new List<int>();
+            for (int i = 0; i < fc.Defs.Count; i++)
+            {
+                var d = fc.Defs[i];
+                string name = d.Name.Length > 10 ? d.Name.Substring(0, 10) : d.Name;
+                switch (d.Type)
+                {
+                    case esriFieldType.esriFieldTypeOID:
+                    case esriFieldType.esriFieldTypeGeometry:
+                    case esriFieldType.esriFieldTypeBlob:
+                    case esriFieldType.esriFieldTypeRaster: continue;
+                    case esriFieldType.esriFieldTypeSmallInteger:
+                    case esriFieldType.esriFieldTypeInteger: dbf.AddNumericInt32Field(name); break;
+                    case esriFieldType.esriFieldTypeSingle:
+                    case esriFieldType.esriFieldTypeDouble: dbf.AddNumericDoubleField(name); break;
+                    case esriFieldType.esriFieldTypeDate: dbf.AddDateField(name); break;
+                    default: dbf.AddCharacterField(name, d.Length > 0 && d.Length < 254 ? d.Length : 254); break;
+                }
+                columns.Add(i);
+            }
+            var shapeType = Types.First(t => t.Value == fc.ShapeType).Key;
+            var options = new ShapefileWriterOptions(shapeType, dbf.ToArray()) { Encoding = System.Text.Encoding.UTF8, Projection = Prj(fc.SpatialReference) };
+            Removed(fc.Name);
+            using (var writer = Shapefile.OpenWrite(Path.Combine(PathName, fc.Name + ".shp"), options))
+                foreach (GdbFeature f in fc.Select(null))
+                {
+                    writer.Geometry = f.NtsShape;
+                    for (int k = 0; k < columns.Count; k++)
+                    {
+                        var v = f.get_Value(columns[k]);
+                        dbf[k].Value = v is DBNull ? null : v is short s ? (int)s : v is float x ? (double)x : v;
+                    }
+                    writer.Write();
+                }
+        }
+
+        internal override void Removed(string name)
+        {
+            if (loading) return;
+            foreach (var ext in new[] { ".shp", ".shx", ".dbf", ".prj", ".cpg" })
+                File.Delete(Path.Combine(PathName, name + ext));
+        }
+
+        /// <summary>The wkid a .prj names: its (outermost) EPSG authority, or the CGCS2000 system of that name; 0 if none.</summary>
+        private static int Wkid(string prj)
+        {
+            if (string.IsNullOrWhiteSpace(prj)) return 0;
+            var authority = Regex.Matches(prj, @"AUTHORITY\[\s*""EPSG""\s*,\s*""?(\d+)""?\s*\]", RegexOptions.IgnoreCase);
+            if (authority.Count > 0) return int.Parse(authority[authority.Count - 1].Groups[1].Value, CultureInfo.InvariantCulture);
+            string name = Regex.Match(prj, @"^\s*(?:PROJCS|GEOGCS)\[\s*""([^""]+)""").Groups[1].Value;
+            foreach (int code in new[] { 4490 }.Concat(Enumerable.Range(4513, 42)))
+                if (Gdb.SpatialReference(code).Name.Equals(name, StringComparison.OrdinalIgnoreCase)) return code;
+            return 0;
+        }
+
+        private const string Cgcs2000 = "GEOGCS[\"GCS_China_Geodetic_Coordinate_System_2000\",DATUM[\"D_China_2000\",SPHEROID[\"CGCS2000\",6378137.0,298.257222101]]," +
+                                        "PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]";
+
+        /// <summary>Esri WKT of a CGCS2000 system (geographic or Gauss-Kruger) with its EPSG code; for other systems only the name and code.</summary>
+        private static string Prj(ISpatialReference sr)
+        {
+            if (sr == null) return null;
+            string authority = ",AUTHORITY[\"EPSG\"," + sr.FactoryCode + "]]";
+            if (sr is IProjectedCoordinateSystem p && p.GeographicCoordinateSystem?.FactoryCode == 4490)
+                return string.Format(CultureInfo.InvariantCulture, "PROJCS[\"{0}\",{1}],PROJECTION[\"Gauss_Kruger\"],PARAMETER[\"False_Easting\",{2}]," +
+                    "PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",{3}],PARAMETER[\"Scale_Factor\",1.0],PARAMETER[\"Latitude_Of_Origin\",0.0]," +
+                    "UNIT[\"Meter\",1.0]", sr.Name, Cgcs2000, p.FalseEasting, p.CentralMeridian) + authority;
+            if (sr.FactoryCode == 4490) return Cgcs2000 + authority;
+            return (sr is IProjectedCoordinateSystem ? "PROJCS[\"" : "GEOGCS[\"") + sr.Name + "\"" + authority;
+        }
+    }
+}
