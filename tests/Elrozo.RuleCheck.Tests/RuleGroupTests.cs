@@ -24,6 +24,7 @@ namespace Elrozo.RuleCheck.Tests
              .Parcel("E", Rect(100, 100, 40), "0201", T, ("ZZSXDM", "JKHF"))          // half in GDHFSX: HFSX001
              .Parcel("F", Rect(200, 100, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")) // half in NYZXMTB: GFBQ201
              .Parcel("G", Rect(1000, 0, 40)).Photos("G")                              // outside JC_XZQ: XZQ001
+             .Parcel("I", Rect(300, 100, 40), "0101", T, ("TBXHDM", "HDGD"), ("ZZSXDM", "WG")).Photos("I") // XH001, HDGD001
              .Task(Rect(-10, -10, 360, 200))
              .Sql("INSERT INTO DTBGFBQGX VALUES ('F')");
             p.Parcel("H1", Rect(0, 1000, 40), "0101", T2).Photos("H1", 3, T2)        // photos, no pre-number: JZ005
@@ -40,14 +41,14 @@ namespace Elrozo.RuleCheck.Tests
             p.Layer("JC_DLTB_GCS", "DLBM", 4490, (xzq, "0101"));
             p.Layer("JC_XZQ", null, Zone, (xzq, null));
             p.Layer("JC_CNGD", null, Zone, (Rect(-5, -5, 50), null));
-            p.Layer("LNGDFW", null, Zone, (Rect(-5, -5, 50), null));
+            p.Layer("LNGDFW", null, Zone, (Rect(-5, -5, 50), null), (Rect(295, 95, 50), null));
             p.Layer("SJXF_PDT", "PDJB", Zone, (Rect(-5, -5, 50), "5"));
             p.Layer("GDHFSX", "ZZSXDM", Zone, (Rect(100, 100, 20, 40), "JKHF"));
             p.Layer("NYZXMTB", null, Zone, (Rect(200, 100, 20, 40), null));
             return p;
         });
 
-        static readonly string[] Planted = { "BSM001:C", "GFBQ201:F", "HFSX001:E", "JZ001:B", "TX001:" + T, "XZQ001:G" };
+        static readonly string[] Planted = { "BSM001:C", "GFBQ201:F", "HDGD001:I", "HFSX001:E", "JZ001:B", "TX001:" + T, "XH001:I", "XZQ001:G" };
 
         static List<Tuple<string>> Rules(params string[] names) => names.Select(n => new Tuple<string>(n)).ToList();
 

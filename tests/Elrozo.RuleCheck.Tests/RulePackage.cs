@@ -104,7 +104,7 @@ CREATE TABLE DTBCZCDYDGX (BSM TEXT, CZCLX TEXT);";
 
         /// <summary>
         /// A parcel of task <paramref name="task"/> that passes every rule unless <paramref name="set"/> says otherwise
-        /// (names and codes from the code lists, sfgx 整图斑变更), with its change record (0103 or 0102 before).
+        /// (names from the code lists, sfgx 整图斑变更), with its change record (0103 or 0102 before).
         /// </summary>
         public RulePackage Parcel(string bsm, double[] ring, string dlbm = "0101", string task = T, params (string col, object val)[] set)
         {
@@ -113,18 +113,19 @@ CREATE TABLE DTBCZCDYDGX (BSM TEXT, CZCLX TEXT);";
             var r = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
             {
                 ["BSM"] = bsm, ["TBBSM"] = task, ["DLBM"] = dlbm, ["ZZSXDM"] = dlbm.StartsWith("01") ? "LS" : "",
-                ["TBXHDM"] = "", ["TBXHMC"] = "", ["GDLX"] = dlbm.StartsWith("01") ? "TT" : "", ["CZCSXM"] = "", ["DDTCBZ"] = "",
+                ["TBXHDM"] = "", ["GDLX"] = dlbm.StartsWith("01") ? "TT" : "", ["CZCSXM"] = "", ["DDTCBZ"] = "",
                 ["DDTCMC"] = "", ["KCDLBM"] = "", ["YDYHFL"] = "", ["CZCTBBH"] = "", ["BZ"] = "", ["TBYBH"] = "",
                 ["SFGX"] = "整图斑变更", ["TBMJ"] = area, ["TBLX"] = "", ["SFJZ"] = "是", ["egeometry"] = Json(ring)
             };
             foreach (var (col, val) in set) r[col] = val;
             r["DLMC"] = DLParams.DLBMDIC.TryGetValue((string)r["DLBM"], out var mc) ? mc : "";
             r["ZZSXMC"] = r["ZZSXDM"] is string z && DLParams.ZZSCDIC.TryGetValue(z, out var zmc) ? zmc : "";
+            r["TBXHMC"] = r["TBXHDM"] is string x && DLParams.TBXHDMDIC.TryGetValue(x, out var xmc) ? xmc : "";
             Insert("DTBDLTBGX", r);
             Insert("DTBDLTBGXGC", new Dictionary<string, object>
             {
                 ["TBBSM"] = task, ["BGHTBBSM"] = bsm, ["BGQDLBM"] = dlbm == "0103" ? "0102" : "0103", ["BGHDLBM"] = r["DLBM"],
-                ["BGQZZSXDM"] = "", ["BGHZZSXDM"] = r["ZZSXDM"], ["BGQTBXHDM"] = "", ["BGHTBXHDM"] = "", ["TBBGMJ"] = area,
+                ["BGQZZSXDM"] = "", ["BGHZZSXDM"] = r["ZZSXDM"], ["BGQTBXHDM"] = "", ["BGHTBXHDM"] = r["TBXHDM"], ["TBBGMJ"] = area,
                 ["BGQTBDLMJ"] = area, ["egeometry"] = r["egeometry"]
             });
             return this;
