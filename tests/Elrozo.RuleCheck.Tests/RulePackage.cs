@@ -152,7 +152,7 @@ CREATE TABLE DTBCZCDYDGX (BSM TEXT, CZCLX TEXT);";
         }
 
         /// <summary>A polygon layer in the File GDB with one text field (or none), one feature per ring.</summary>
-        public IFeatureClass Layer(string name, string field, int wkid = Zone, params (double[] ring, string value)[] features)
+        public void Layer(string name, string field, int wkid = Zone, params (double[] ring, string value)[] features)
         {
             var ws = new WorkspaceAPI();
             if (!Directory.Exists(Gdb)) ws.CreateLocalWorkspace(Gdb);
@@ -169,7 +169,6 @@ CREATE TABLE DTBCZCDYDGX (BSM TEXT, CZCLX TEXT);";
                 fc.AddFeature(values);
             }
             layers.Add(name);
-            return fc.FeatureClass;
         }
 
         /// <summary>The layers as the rules read them, opened from the File GDB; key = layer name unless renamed.</summary>
