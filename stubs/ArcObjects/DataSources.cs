@@ -14,7 +14,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public abstract IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd);
 
-        public IWorkspace Open(IPropertySet connectionProperties, int hWnd)
+        public virtual IWorkspace Open(IPropertySet connectionProperties, int hWnd)
         {
             string path = connectionProperties?.GetProperty("DATABASE") as string;
             if (string.IsNullOrWhiteSpace(path)) throw Gdb.Error(GetType().Name + ": the connection properties name no DATABASE.");
@@ -98,6 +98,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         private static Exception NoServer() => Gdb.Error("SDE workspaces need an ArcSDE / enterprise geodatabase server connection, which is not available here.");
         public override IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd) => throw NoServer();
+        public override IWorkspace Open(IPropertySet connectionProperties, int hWnd) => throw NoServer();
         public override IWorkspace OpenFromFile(string fileName, int hWnd) => throw NoServer();
         public override IPropertySet ReadConnectionPropertiesFromFile(string fileName) => throw NoServer();
     }

@@ -1,8 +1,8 @@
 // Stand-in for ArcObjects' shapefile workspace: a folder of .shp/.dbf/.prj files, read and written with
 // NetTopologySuite.IO.Esri.Shapefile. On opening, each shapefile is loaded into an in-memory SQLite database (so where
 // clauses run in SQLite, as in the other workspaces); after every change a class is written back to its files.
-// OIDs are FID from 0; the .prj gives the spatial reference by its EPSG authority or, failing that, by the name of a
-// CGCS2000 system (4490, 4513-4554); the .prj written is Esri WKT for CGCS2000 systems, with the EPSG authority.
+// OIDs are FID from 0; a .prj gives the spatial reference by its EPSG authority or else by the name of a system the
+// geometry stand-in knows (SpatialReferences.cs); the .prj written is that system's Esri WKT.
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -129,32 +129,18 @@ namespace ESRI.ArcGIS.Geodatabase
                 File.Delete(Path.Combine(PathName, name + ext));
         }
 
-        /// <summary>The wkid a .prj names: its (outermost) EPSG authority, or the CGCS2000 system of that name; 0 if none.</summary>
+        /// <summary>The wkid a .prj names: its (outermost) EPSG authority, or the known system of that name; 0 if none.</summary>
         private static int Wkid(string prj)
         {
             if (string.IsNullOrWhiteSpace(prj)) return 0;
             var authority = Regex.Matches(prj, @"AUTHORITY\[\s*""EPSG""\s*,\s*""?(\d+)""?\s*\]", RegexOptions.IgnoreCase);
             if (authority.Count > 0) return int.Parse(authority[authority.Count - 1].Groups[1].Value, CultureInfo.InvariantCulture);
             string name = Regex.Match(prj, @"^\s*(?:PROJCS|GEOGCS)\[\s*""([^""]+)""").Groups[1].Value;
-            foreach (int code in new[] { 4490 }.Concat(Enumerable.Range(4513, 42)))
-                if (Gdb.SpatialReference(code).Name.Equals(name, StringComparison.OrdinalIgnoreCase)) return code;
-            return 0;
+            var codes = new[] { 4490, 4610, 4214, 4326 }.Concat(Enumerable.Range(4513, 42)).Concat(Enumerable.Range(2349, 42)).Concat(Enumerable.Range(2401, 42));
+            return codes.FirstOrDefault(c => SpatialReferenceTable.Create(c)?.Name.Equals(name, StringComparison.OrdinalIgnoreCase) == true);
         }
 
-        private const string Cgcs2000 = "GEOGCS[\"GCS_China_Geodetic_Coordinate_System_2000\",DATUM[\"D_China_2000\",SPHEROID[\"CGCS2000\",6378137.0,298.257222101]]," +
-                                        "PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]";
-
-        /// <summary>Esri WKT of a CGCS2000 system (geographic or Gauss-Kruger) with its EPSG code; for other systems only the name and code.</summary>
-        private static string Prj(ISpatialReference sr)
-        {
-            if (sr == null) return null;
-            string authority = ",AUTHORITY[\"EPSG\"," + sr.FactoryCode + "]]";
-            if (sr is IProjectedCoordinateSystem p && p.GeographicCoordinateSystem?.FactoryCode == 4490)
-                return string.Format(CultureInfo.InvariantCulture, "PROJCS[\"{0}\",{1}],PROJECTION[\"Gauss_Kruger\"],PARAMETER[\"False_Easting\",{2}]," +
-                    "PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",{3}],PARAMETER[\"Scale_Factor\",1.0],PARAMETER[\"Latitude_Of_Origin\",0.0]," +
-                    "UNIT[\"Meter\",1.0]", sr.Name, Cgcs2000, p.FalseEasting, p.CentralMeridian) + authority;
-            if (sr.FactoryCode == 4490) return Cgcs2000 + authority;
-            return (sr is IProjectedCoordinateSystem ? "PROJCS[\"" : "GEOGCS[\"") + sr.Name + "\"" + authority;
-        }
+        /// <summary>The .prj text: the system's Esri WKT.</summary>
+        private static string Prj(ISpatialReference sr) => (sr as SpatialReferenceBase)?.Wkt;
     }
 }
