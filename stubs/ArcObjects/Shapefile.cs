@@ -35,6 +35,9 @@ namespace ESRI.ArcGIS.Geodatabase
 
         protected override SQLiteConnection Persistent => memory;
 
+        // Lets .dbf files in the code pages Chinese data uses (e.g. GBK, named by .cpg or the language driver) be read.
+        static ShapefileWorkspace() { System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); }
+
         private static readonly Dictionary<ShapeType, esriGeometryType> Types = new Dictionary<ShapeType, esriGeometryType>
         {
             { ShapeType.Point, esriGeometryType.esriGeometryPoint }, { ShapeType.MultiPoint, esriGeometryType.esriGeometryMultipoint },
@@ -109,10 +112,11 @@ namespace ESRI.ArcGIS.Geodatabase
             var shapeType = Types.First(t => t.Value == fc.ShapeType).Key;
             var options = new ShapefileWriterOptions(shapeType, dbf.ToArray()) { Encoding = System.Text.Encoding.UTF8, Projection = Prj(fc.SpatialReference) };
             Removed(fc.Name);
+            var empty = NtsBridge.ToNts(NtsBridge.FromNts(NtsBridge.Factory.CreateGeometryCollection(), fc.ShapeType, null));
             using (var writer = Shapefile.OpenWrite(Path.Combine(PathName, fc.Name + ".shp"), options))
                 foreach (GdbFeature f in fc.Select(null))
                 {
-                    writer.Geometry = f.NtsShape;
+                    writer.Geometry = f.NtsShape ?? empty;
                     for (int k = 0; k < columns.Count; k++)
                     {
                         var v = f.get_Value(columns[k]);
