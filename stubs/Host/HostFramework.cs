@@ -11,9 +11,9 @@ using ESRI.ArcGIS.Geometry;
 namespace Elrozo.PluginServiceInterface
 {
     [Flags]
-    public enum CheckType { None = 0, AttributeCheck = 1, GraphicCheck = 2 }
+    public enum CheckType { AttributeCheck = 1, GraphicCheck = 2 }
 
-    public enum EnumErrorType { 错误, 警告 }
+    public enum EnumErrorType { 错误 }
 
     public class CheckParametr
     {
@@ -59,21 +59,23 @@ namespace TALDAVEL.Framework.Utils.Utility
 {
     public static class TBToList
     {
-        /// <summary>Maps each row to a new T, column name to property name (case-insensitive), values as text.</summary>
-        public static IEnumerable<T> ToList<T>(DataTable table) where T : new()
+        /// <summary>Maps each row to a new T: a column fills the property of the same name (case-insensitive); NULL
+        /// leaves the property unset; integer IDs become their text for string properties.</summary>
+        public static List<T> ToList<T>(DataTable table) where T : new()
         {
             var properties = typeof(T).GetProperties().Where(p => p.CanWrite && table.Columns.Contains(p.Name)).ToList();
+            var list = new List<T>();
             foreach (DataRow row in table.Rows)
             {
                 var item = new T();
                 foreach (var p in properties)
                 {
                     object value = row[p.Name];
-                    if (value == DBNull.Value) continue;
-                    p.SetValue(item, p.PropertyType == typeof(string) ? value.ToString() : Convert.ChangeType(value, p.PropertyType));
+                    if (value != DBNull.Value) p.SetValue(item, p.PropertyType == typeof(string) ? value.ToString() : Convert.ChangeType(value, p.PropertyType));
                 }
-                yield return item;
+                list.Add(item);
             }
+            return list;
         }
     }
 }
@@ -118,25 +120,29 @@ namespace TALDAVEL.Framework.DBOperator
 
     public interface IRDBHelper
     {
-        DataTable ExecuteDatatable(string tableName, string sql, bool withTableName);
+        DataTable ExecuteDatatable(string tableName, string sql, bool flag);
         void DisConnect();
     }
 
     public static class RDBFactory
     {
+        /// <summary>Opens the SQLite file named by the connection string ("Data Source=path").</summary>
         public static IRDBHelper CreateDbHelper(string connectionString, DatabaseType type) => new SqliteHelper(connectionString);
 
         private sealed class SqliteHelper : IRDBHelper
         {
             private readonly SQLiteConnection connection;
             public SqliteHelper(string connectionString) { connection = new SQLiteConnection(connectionString); connection.Open(); }
-            public DataTable ExecuteDatatable(string tableName, string sql, bool withTableName)
+            /// <summary>Runs a query into a DataTable named tableName. The callers always pass true for the flag, whose
+            /// meaning in the host is not known; it changes nothing here.</summary>
+            public DataTable ExecuteDatatable(string tableName, string sql, bool flag)
             {
                 var table = new DataTable(tableName);
-                using (var adapter = new SQLiteDataAdapter(new SQLiteCommand(sql, connection))) adapter.Fill(table);
+                using (var command = new SQLiteCommand(sql, connection))
+                using (var adapter = new SQLiteDataAdapter(command)) adapter.Fill(table);
                 return table;
             }
-            public void DisConnect() { connection.Close(); }
+            public void DisConnect() { connection.Dispose(); }
         }
     }
 }

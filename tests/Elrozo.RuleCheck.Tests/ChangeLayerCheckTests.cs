@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using Elrozo.PluginServiceInterface;
+using Elrozo.RuleCheck.AEHelper;
+using Elrozo.RuleCheck.XJRuleCheck;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using TALDAVEL.Framework.Maps;
+using TALDAVEL.Framework.Platform;
+using Xunit;
+
+namespace Elrozo.RuleCheck.Tests
+{
+    /// <summary>BGQDataCheck as the host calls it: a current project with a dictionary database, a change layer.</summary>
+    public class ChangeLayerCheckTests
+    {
+        private const string Layer = "地类图斑变更层", LayerDTB = "单图斑地类图斑更新";
+        private const string PairError = "1001000200000001", ZzsxError = "1001000200000005", SharpAngle = "2001000399990018";
+
+        // OID 1 clean, 2 DLBM/DLMC pair not in the dictionary, 3 ZZSXDM not fit for farmland, 4 a 3.8° corner.
+        private static readonly (string dlbm, string dlmc, string zzsxdm, string zzsxmc, double[] ring)[] Features =
+        {
+            ("0101", "水田", "LS", "粮食作物", Square),
+            ("0101", "旱地", "LS", "粮食作物", Square),
+            ("0101", "水田", "JKHF", "即可恢复", Square),
+            ("0101", "水田", "LS", "粮食作物", new double[] { 0, 0, 60, 4, 60, 0, 0, 0 }),
+        };
+        private static double[] Square => new double[] { 0, 0, 0, 50, 50, 50, 50, 0, 0, 0 };
+
+        [Theory]
+        [InlineData(Layer, new[] { "", PairError, ZzsxError, SharpAngle })]
+        [InlineData(LayerDTB, new[] { "", PairError, ZzsxError, "" })]
+        public void FeatureCheck_reports_the_codes_of_one_feature_and_skips_graphics_for_the_attribute_only_layer(string alias, string[] expected)
+        {
+            IFeatureClass layer = Host(alias);
+            var check = new BGQDataCheck();
+            for (int oid = 1; oid <= Features.Length; oid++)
+            {
+                var parm = new CheckParametr { DataSource = layer.GetFeature(oid), CheckType = CheckType.AttributeCheck | CheckType.GraphicCheck, RuleName = "" };
+                check.FeatureCheck(parm);
+                Assert.NotNull(parm.CheckResults);
+                Assert.Equal(expected[oid - 1], string.Join(",", parm.CheckResults.Select(r => r.ErrorCode)));
+                Assert.All(parm.CheckResults, r => Assert.Equal(oid, r.ObjectID));
+            }
+        }
+
+        [Fact]
+        public void FeatureClassCheck_reports_the_codes_of_every_feature()
+        {
+            var parm = new CheckParametr { DataSource = Host(Layer), CheckType = CheckType.AttributeCheck | CheckType.GraphicCheck, RuleName = "" };
+            new BGQDataCheck().FeatureClassCheck(parm);
+            Assert.Equal(new[] { "2:" + PairError, "3:" + ZzsxError, "4:" + SharpAngle }, parm.CheckResults.Select(r => r.ObjectID + ":" + r.ErrorCode));
+            Assert.Contains("paths", parm.CheckResults.Single(r => r.ErrorCode == SharpAngle).ErrorArea);
+        }
+
+        /// <summary>Does the host's part: a dictionary database as the current project's, and the change layer.</summary>
+        private static IFeatureClass Host(string alias)
+        {
+            string dir = Directory.CreateTempSubdirectory("bgq").FullName;
+            MapsManager.Instance.CurrProjectInfo = new ProjectInfo { CODE = "110101", DicDataPath = Dictionary(Path.Combine(dir, "dic.sqlite")) };
+            return ChangeLayer(Path.Combine(dir, "bg.gdb"), alias);
+        }
+
+        private static string Dictionary(string path)
+        {
+            using var connection = new SQLiteConnection("Data Source=" + path);
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = @"CREATE TABLE Sys_DicManage (ID INTEGER, ALIASNAME TEXT);
+                INSERT INTO Sys_DicManage VALUES (1,'DLDM'),(2,'TBXH'),(3,'ZZSX'),(4,'QSXZ'),(5,'GDPDJB');
+                CREATE TABLE Sys_DicDetail (ID INTEGER PRIMARY KEY, CODE TEXT, NAME TEXT, OWNERDIC INTEGER);
+                INSERT INTO Sys_DicDetail (CODE, NAME, OWNERDIC) VALUES ('0101','水田',1),('0103','旱地',1),('HDGD','河道耕地',2),
+                    ('LS','粮食作物',3),('JKHF','即可恢复',3),('10','国有土地所有权',4),('2','2级',5);";
+            command.ExecuteNonQuery();
+            return path;
+        }
+
+        private static IFeatureClass ChangeLayer(string gdbPath, string alias)
+        {
+            var workspace = new WorkspaceAPI();
+            workspace.CreateLocalWorkspace(gdbPath);
+            var fields = new FieldsClass();
+            WorkspaceAPI.CreateMainField(fields, esriGeometryType.esriGeometryPolygon, new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4527));
+            var names = "DLBM DLMC QSDWDM QSDWMC ZLDWDM ZLDWMC GDLX GDPDJB TBXHDM TBXHMC ZZSXDM ZZSXMC KCDLBM QSXZ BZ XZDWKD FRDBS MSSM CZCSXM KCXS GDDB DDTCBZ DDTCMC SFXML XMLX XMMC XMBH DKMC SHAPE_Area".Split(' ');
+            foreach (var name in names)
+            {
+                IFieldEdit field = new FieldClass();
+                field.Name_2 = name;
+                field.Type_2 = name == "SHAPE_Area" ? esriFieldType.esriFieldTypeDouble : esriFieldType.esriFieldTypeString;
+                fields.AddField(field);
+            }
+            IFeatureClass layer = workspace.CreateFeatureClass(alias, new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4527), fields).FeatureClass;
+            foreach (var (dlbm, dlmc, zzsxdm, zzsxmc, ring) in Features)
+            {
+                IFeature feature = layer.CreateFeature();
+                var polygon = new PolygonClass();
+                for (int i = 0; i < ring.Length; i += 2) polygon.AddPoint(new PointClass { X = 39500000 + ring[i], Y = 4400000 + ring[i + 1] });
+                feature.Shape = polygon;
+                var values = new Dictionary<string, object> { ["DLBM"] = dlbm, ["DLMC"] = dlmc, ["ZZSXDM"] = zzsxdm, ["ZZSXMC"] = zzsxmc, ["GDPDJB"] = "2",
+                    ["TBXHDM"] = "HDGD", ["TBXHMC"] = "河道耕地", ["QSXZ"] = "10", ["SFXML"] = "0", ["SHAPE_Area"] = 1000.0 };
+                foreach (var v in values) feature.set_Value(feature.Fields.FindField(v.Key), v.Value);
+                feature.Store();
+            }
+            return layer;
+        }
+    }
+}
