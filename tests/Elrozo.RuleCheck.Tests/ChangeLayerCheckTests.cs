@@ -77,21 +77,24 @@ namespace Elrozo.RuleCheck.Tests
             return path;
         }
 
+        /// <summary>A File GDB class named by the alias (a class without an alias reports its name as AliasName); the GDB
+        /// keeps SHAPE_Area from the shape.</summary>
         private static IFeatureClass ChangeLayer(string gdbPath, string alias)
         {
             var workspace = new WorkspaceAPI();
             workspace.CreateLocalWorkspace(gdbPath);
             var fields = new FieldsClass();
-            WorkspaceAPI.CreateMainField(fields, esriGeometryType.esriGeometryPolygon, new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4527));
-            var names = "DLBM DLMC QSDWDM QSDWMC ZLDWDM ZLDWMC GDLX GDPDJB TBXHDM TBXHMC ZZSXDM ZZSXMC KCDLBM QSXZ BZ XZDWKD FRDBS MSSM CZCSXM KCXS GDDB DDTCBZ DDTCMC SFXML XMLX XMMC XMBH DKMC SHAPE_Area".Split(' ');
+            var zone39 = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4527);
+            WorkspaceAPI.CreateMainField(fields, esriGeometryType.esriGeometryPolygon, zone39);
+            var names = "DLBM DLMC QSDWDM QSDWMC ZLDWDM ZLDWMC GDLX GDPDJB TBXHDM TBXHMC ZZSXDM ZZSXMC KCDLBM QSXZ BZ XZDWKD FRDBS MSSM CZCSXM KCXS GDDB DDTCBZ DDTCMC SFXML XMLX XMMC XMBH DKMC".Split(' ');
             foreach (var name in names)
             {
                 IFieldEdit field = new FieldClass();
                 field.Name_2 = name;
-                field.Type_2 = name == "SHAPE_Area" ? esriFieldType.esriFieldTypeDouble : esriFieldType.esriFieldTypeString;
+                field.Type_2 = esriFieldType.esriFieldTypeString;
                 fields.AddField(field);
             }
-            IFeatureClass layer = workspace.CreateFeatureClass(alias, new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4527), fields).FeatureClass;
+            IFeatureClass layer = workspace.CreateFeatureClass(alias, zone39, fields).FeatureClass;
             foreach (var (dlbm, dlmc, zzsxdm, zzsxmc, ring) in Features)
             {
                 IFeature feature = layer.CreateFeature();
@@ -99,7 +102,7 @@ namespace Elrozo.RuleCheck.Tests
                 for (int i = 0; i < ring.Length; i += 2) polygon.AddPoint(new PointClass { X = 39500000 + ring[i], Y = 4400000 + ring[i + 1] });
                 feature.Shape = polygon;
                 var values = new Dictionary<string, object> { ["DLBM"] = dlbm, ["DLMC"] = dlmc, ["ZZSXDM"] = zzsxdm, ["ZZSXMC"] = zzsxmc, ["GDPDJB"] = "2",
-                    ["TBXHDM"] = "HDGD", ["TBXHMC"] = "河道耕地", ["QSXZ"] = "10", ["SFXML"] = "0", ["SHAPE_Area"] = 1000.0 };
+                    ["TBXHDM"] = "HDGD", ["TBXHMC"] = "河道耕地", ["QSXZ"] = "10", ["SFXML"] = "0" };
                 foreach (var v in values) feature.set_Value(feature.Fields.FindField(v.Key), v.Value);
                 feature.Store();
             }
