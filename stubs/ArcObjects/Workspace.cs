@@ -272,6 +272,7 @@ namespace ESRI.ArcGIS.Geodatabase
             {
                 case esriDatasetType.esriDTFeatureDataset: ds = new GdbFeatureDataset(this, item); break;
                 case esriDatasetType.esriDTFeatureClass: ds = new GdbFeatureClass(this, item, FieldDefs(item)); break;
+                case esriDatasetType.esriDTTopology: ds = new GdbTopology(this, item); break;
                 default: ds = new GdbTable(this, item, FieldDefs(item)); break;
             }
             opened[item.Name] = ds;
@@ -497,7 +498,7 @@ namespace ESRI.ArcGIS.Geodatabase
     }
 
     /// <summary>A feature dataset: a named group of feature classes sharing one spatial reference.</summary>
-    internal sealed class GdbFeatureDataset : IFeatureDataset, IGeoDataset, IGeoDatasetSchemaEdit
+    internal sealed partial class GdbFeatureDataset : IFeatureDataset, IGeoDataset, IGeoDatasetSchemaEdit
     {
         private readonly SqliteWorkspace workspace;
         private ISpatialReference sr;
