@@ -577,7 +577,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(workspaceFactory);
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(sProcessDataPath))
                         System.IO.File.Copy(featureDataset.Workspace.PathName, sProcessDataPath);
                 }
             }

@@ -1,7 +1,11 @@
 // Stand-in for ArcObjects' geoprocessing (ESRI.ArcGIS.Geoprocessor, Geoprocessing and the AnalysisTools,
-// DataManagementTools and ConversionTools tool classes): the tools hold their parameters; the Geoprocessor runs them.
+// DataManagementTools and ConversionTools tool classes): the tools hold their parameters; the Geoprocessor runs them
+// (GpTools.cs) over the stored classes of the geodatabase stand-in. A tool that fails makes Execute throw a
+// COMException, as ArcObjects does, and leaves its error in the messages. A result's return value and output 0 are
+// the catalog path of the output, which Open and DecodeFeatureLayer open again.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 
@@ -20,7 +24,20 @@ namespace ESRI.ArcGIS.Geoprocessing
 
     public class GPUtilitiesClass : IGPUtilities
     {
-        public void DecodeFeatureLayer(object value, out IFeatureClass featureClass, out IQueryFilter queryFilter) => throw new NotSupportedException("DecodeFeatureLayer");
+        public void DecodeFeatureLayer(object value, out IFeatureClass featureClass, out IQueryFilter queryFilter)
+        {
+            featureClass = GpData.Open(value) as IFeatureClass ?? throw new COMException("'" + value + "' is not a feature class.", unchecked((int)0x80004005));
+            queryFilter = null;
+        }
+    }
+
+    internal sealed class GeoProcessorResult : IGeoProcessorResult
+    {
+        private readonly string output;
+        public GeoProcessorResult(string output) { this.output = output; }
+        public esriJobStatus Status => esriJobStatus.esriJobSucceeded;
+        public object ReturnValue => output;
+        public object GetOutput(int index) => index == 0 ? output : throw new ArgumentOutOfRangeException(nameof(index));
     }
 
     public interface IGpValueTableObject
@@ -45,12 +62,32 @@ namespace ESRI.ArcGIS.Geoprocessor
 
     public class Geoprocessor
     {
+        private readonly List<string> messages = new List<string>();
         public bool OverwriteOutput { get; set; }
-        public int MessageCount => 0;
-        public string GetMessage(int index) => "";
-        public string GetMessages(ref object severity) => "";
-        public object Execute(IGPProcess process, object trackCancel) => throw new NotSupportedException("Geoprocessor.Execute " + process.ToolName);
-        public object Open(object value) => throw new NotSupportedException("Geoprocessor.Open");
+        public int MessageCount => messages.Count;
+        public string GetMessage(int index) => messages[index];
+        public string GetMessages(ref object severity) => string.Join("\n", messages);
+
+        /// <summary>Runs the tool; the messages of the last run stay readable.</summary>
+        public object Execute(IGPProcess process, object trackCancel)
+        {
+            messages.Clear();
+            messages.Add("Executing: " + process.ToolName);
+            try
+            {
+                var result = new ESRI.ArcGIS.Geoprocessing.GeoProcessorResult(ESRI.ArcGIS.Geoprocessing.GpTools.Run(process, OverwriteOutput));
+                messages.Add("Succeeded: " + process.ToolName);
+                return result;
+            }
+            catch (Exception ex)
+            {
+                messages.Add("ERROR: " + ex.Message);
+                messages.Add("Failed to execute (" + process.ToolName + ").");
+                throw new COMException(string.Join("\n", messages), unchecked((int)0x80004005));
+            }
+        }
+
+        public object Open(object value) => ESRI.ArcGIS.Geoprocessing.GpData.Open(value);
     }
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for GDAL/OGR's C# bindings (OSGeo.OGR, OSGeo.GDAL): the members GenerateAttributeHelper calls, over
-// NetTopologySuite (WKB in, WKT out).
+// NetTopologySuite (WKB in; WKT out as OGR writes it, with no space after the commas between vertices and rings).
 namespace OSGeo.OGR
 {
     public static class Ogr
@@ -16,7 +16,7 @@ namespace OSGeo.OGR
 
         public int ExportToWkt(out string wkt)
         {
-            wkt = new NetTopologySuite.IO.WKTWriter().Write(geometry);
+            wkt = new NetTopologySuite.IO.WKTWriter().Write(geometry).Replace(", ", ",");
             return 0;
         }
     }
