@@ -87,6 +87,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         protected List<RuleEntity> StartCheck(string tbbsm, string sourePath, Dictionary<string, IFeatureClass> dicFeatureClass, List<string> ruleNames)
         {
 
+            TBBSM = tbbsm;
             SourcePath = sourePath;
             DicFeatureClass = dicFeatureClass;
             return Check(ruleNames);

@@ -88,6 +88,8 @@ namespace Elrozo.RuleCheck.Tests
                 RuleType.地类属性与举证照片逻辑性检查, Rules("JZ001", "JZ005"))));
             Assert.Equal(new[] { "JZ005:H1" }, Findings(RuleCheckOpertion.StartCheck(T2, p.Db, layers,
                 RuleType.地类属性与举证照片逻辑性检查, Rules("JZ001", "JZ005"), new List<string> { "JZ001" })));
+            // A checker called directly checks the task it is handed.
+            Assert.Equal(new[] { "JZ001:H2" }, Findings(new DLSXYJZZPCheck_DTB { ExcuteRules = Rules("JZ001") }.ExcuteCheck(T2, p.Db, layers)));
             Assert.Equal(new[] { "CZC001:K1", "CZC002:K2", "CZC101:K4", "CZC201:K3", "CZC203:K2", "CZC203:K4" },
                 Findings(RuleCheckOpertion_DTB.StartCheck(T3, p.Db, layers, RuleType.城镇村属性上图检查)));
         }
