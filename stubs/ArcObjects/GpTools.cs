@@ -74,7 +74,7 @@ namespace ESRI.ArcGIS.Geoprocessing
 
     internal static class GpTools
     {
-        public static COMException Fail(string message) => new COMException(message, unchecked((int)0x80004005));
+        public static COMException Fail(string message) => Gdb.Error(message);
 
         /// <summary>Runs a tool and returns the catalog path of its output.</summary>
         public static string Run(ESRI.ArcGIS.Geoprocessor.IGPProcess tool, bool overwrite)
