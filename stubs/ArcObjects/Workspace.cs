@@ -3,13 +3,15 @@
 // GDB_Items (name, kind, alias, feature dataset, shape type and field, spatial reference wkid) and GDB_Fields (field
 // definitions); GDB_SpatialRefs lists the spatial references used (personal-GDB layout, so its UPDATE statements run).
 // Feature datasets, dataset enumerations and names, ExecuteSQL, Compact (VACUUM) and edit sessions (a transaction
-// with savepoints per edit operation) work on that file.
+// with savepoints per edit operation) work on that file. An annotation class is stored as a polygon feature class;
+// its symbols and label properties are taken as plain values and not kept (nothing draws here).
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
 
@@ -131,7 +133,7 @@ namespace ESRI.ArcGIS.Geodatabase
     }
 
     /// <summary>A workspace over one SQLite file (Access .mdb, the file inside a File GDB folder, or a SQLite database).</summary>
-    internal class SqliteWorkspace : IWorkspace2, IFeatureWorkspace, IFeatureWorkspaceManage, IWorkspaceEdit, IWorkspaceProperties, IDatabaseCompact, IDataset
+    internal class SqliteWorkspace : IWorkspace2, IFeatureWorkspace, IFeatureWorkspaceAnno, IFeatureWorkspaceManage, IWorkspaceEdit, IWorkspaceProperties, IDatabaseCompact, IDataset
     {
         private readonly string dbFile;
         private readonly Dictionary<string, IDataset> opened = new Dictionary<string, IDataset>(StringComparer.OrdinalIgnoreCase);
@@ -430,6 +432,26 @@ namespace ESRI.ArcGIS.Geodatabase
         }
 
         public void DeleteByName(IDatasetName name) => DeleteItem(name.Name);
+        #endregion
+
+        #region IFeatureWorkspaceAnno
+        /// <summary>Creates an annotation class: the fields with a polygon shape (keeping the shape field's spatial reference), in the feature dataset when one is given.</summary>
+        public IFeatureClass CreateAnnotationClass(string name, IFields fields, UID clsid, UID extClsid, string shapeFieldName, string configKeyword,
+            IFeatureDataset dstFeatureDataset, IFeatureClass srcFeatureClass, object annoProperties, IGraphicsLayerScale referenceScale, object symbolCollection, bool autoCreate)
+        {
+            if (this is ShapefileWorkspace) throw Gdb.Error("A shapefile workspace cannot hold annotation classes.");
+            var annoFields = new FieldsClass();
+            IField shape = null;
+            for (int i = 0; i < (fields?.FieldCount ?? 0); i++)
+            {
+                var f = fields.get_Field(i);
+                if (f?.Type != esriFieldType.esriFieldTypeGeometry) annoFields.AddField(f);
+                else if (shape == null) shape = f;
+            }
+            var def = new GeometryDefClass { GeometryType_2 = esriGeometryType.esriGeometryPolygon, SpatialReference_2 = shape?.GeometryDef?.SpatialReference };
+            annoFields.AddField(new FieldClass { Name_2 = shape?.Name ?? shapeFieldName, Type_2 = esriFieldType.esriFieldTypeGeometry, GeometryDef_2 = def });
+            return (IFeatureClass)CreateClass(name, annoFields, null, dstFeatureDataset?.Name, true);
+        }
         #endregion
 
         #region IWorkspaceEdit

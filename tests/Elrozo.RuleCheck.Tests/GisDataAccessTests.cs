@@ -87,6 +87,28 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
+        public void Annotation_class_is_created_reopened_by_name_and_holds_a_feature()
+        {
+            string path = Path.Combine(TestPackage.NewFolder(), "anno.gdb");
+            var api = new WorkspaceAPI();
+            var fields = new FieldsClass();
+            WorkspaceAPI.CreateMainField(fields, esriGeometryType.esriGeometryPolygon, Layers.Zone39);
+            fields.AddField(new FieldClass { Name_2 = "TextString", Type_2 = esriFieldType.esriFieldTypeString });
+            var anno = new WorkspaceFactory().CreateFeatureClassAnno(api.CreateLocalWorkspace(path), null, null, fields, Layers.Zone39, 2000, "DLTBZJ", null, null);
+            Assert.Equal(esriGeometryType.esriGeometryPolygon, anno.ShapeType);
+
+            var reopened = api.OpenFeatureClass("DLTBZJ");
+            Assert.Equal(4527, ((IGeoDataset)reopened.FeatureClass).SpatialReference.FactoryCode);
+            Assert.True(reopened.AddFeature(new List<K_Field>
+            {
+                new K_Field { Name = "SHAPE", Type = esriFieldType.esriFieldTypeGeometry, Value = Layers.Rect(0, 0, 40, 10) },
+                new K_Field { Name = "TextString", Type = esriFieldType.esriFieldTypeString, Value = "水田" },
+            }));
+            var label = Assert.Single(reopened.QueryFeatures(null));
+            Assert.Equal("水田", label.get_Value(label.Fields.FindField("TextString")));
+        }
+
+        [Fact]
         public void Shapefile_folder_is_read_and_written()
         {
             string dir = TestPackage.NewFolder();
