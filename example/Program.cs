@@ -74,6 +74,7 @@ foreach (var (bsm, x, y, photos) in parcels)
         Sql("INSERT INTO WYHCFJ VALUES (@p0, 'YBZP', '1', '2023-05-01 10:00:00')", bsm + "_" + i);
     }
 }
+// The task square is larger than its parcels (TX012).
 Sql("INSERT INTO WYRW (TBBSM, JCDL, TBMJ, GJDLBM, egeometry) VALUES (@p0, 'XZJS', @p1, '1001', @p2)",
     Task, total * 0.0015, ToPackageJson(Square(509990, 3429990, 200)));
 

@@ -55,6 +55,7 @@ namespace Elrozo.RuleCheck
 
         public static List<RuleEntity> StartCheck(string tbbsm, string sourcePath, Dictionary<String, IFeatureClass> workspace, RuleType ruleType, List<Tuple<string>> excuteRules = null, List<string> disExecuteRules = null)
         {
+            DLParams.Init();
             List<RuleEntity> allErrors = new List<RuleEntity>();
             RuleCheckBase_DTB checker = null;
             switch (ruleType)

@@ -134,8 +134,8 @@ namespace Elrozo.RuleCheck
                 double b = -(length / 2);
                 double c = area;
                 double dw = b * b - 4 * a * c;
-                // When the discriminant is zero or negative, no real rectangle fits, so the
-                // estimate A/(P/2) is kept.
+                // When the discriminant is zero the double root is the width (a square); when it is
+                // negative, no real rectangle fits, so the estimate A/(P/2) is kept.
                 if (dw > 0)
                 {
                     double w1 = (-b - Math.Sqrt(dw)) / 2;
@@ -148,6 +148,10 @@ namespace Elrozo.RuleCheck
                     {
                         width = Math.Round(w2, 1, MidpointRounding.AwayFromZero);
                     }
+                }
+                else if (dw == 0)
+                {
+                    width = Math.Round(-b / 2, 1, MidpointRounding.AwayFromZero);
                 }
                 else
                 {

@@ -416,7 +416,7 @@ namespace Elrozo.RuleCheck
 
             if (dt != null && dt.Rows.Count > 0)
             {
-                return "KZST003";
+                return "BCGD003";
             }
 
             return null;

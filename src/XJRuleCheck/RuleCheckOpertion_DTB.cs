@@ -198,6 +198,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         /// </summary>
         public static List<RuleEntity> StartCheck(string tbbsm, string sourcePath, Dictionary<string, ESRI.ArcGIS.Geodatabase.IFeatureClass> dicFeatureClass, RuleType ruleType, List<Tuple<string>> excuteRules = null, List<string> disExecuteRules = null)
         {
+            DLParams.Init();
             var checkedResultList = new List<RuleEntity>();
             RuleCheckBase_DTB ruleCheck = null;
             switch (ruleType)

@@ -975,16 +975,15 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                     return result;
                 }
                 IGeometry DTBDLTBGXunion = union as IGeometry;
-                // The remainder of the task area is split into single parts. Any part of 200 units
-                // or more is reported once; the loop breaks after the first such part. Measurement
-                // is in WKID 4490 units as read.
+                // The remainder of the task area is split into single parts. Any part of 200 square
+                // metres or more (ellipsoidal area) is reported once; the loop breaks after the
+                // first such part.
                 XJTBList = CommonHelper.DifferenceWithSingle(XJTBGeo, DTBDLTBGXunion);
                 foreach (IGeometry geo in XJTBList)
                 {
                     if (geo == null || geo.IsEmpty)
                         continue;
-                    IArea area = geo as IArea;
-                    if (area.Area >= 200)
+                    if (RuleCommon.GetArea(geo) >= 200)
                     {
                         result.Add(new RuleEntity
                         {

@@ -88,9 +88,10 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
-        public void GetGeometryWidth_of_a_10_by_100_rectangle_is_10()
+        public void GetGeometryWidth_is_the_short_side_of_a_rectangle_and_the_side_of_a_square()
         {
             Assert.Equal(10, RuleCommon.GetGeometryWidth(Rect(Srf.CreateProjectedCoordinateSystem(Zone39), CentralX, NorthY, 10, 100)));
+            Assert.Equal(20, RuleCommon.GetGeometryWidth(Rect(Srf.CreateProjectedCoordinateSystem(Zone39), CentralX, NorthY, 20, 20)));
         }
     }
 }

@@ -20,8 +20,9 @@ namespace Elrozo.RuleCheck.Tests
     {
         const string T2 = "340100RW0002", T9 = "340100RW0009";
 
-        // Task T: B has no photos (JZ001). Task T2: D1 and D2 overlap (TX001). Task T9 is marked fwy=1, so its
-        // fault (Z without photos) must not be reported. enc.db is the same package encrypted with an SM2 key pair.
+        // Task T: B has no photos (JZ001). Task T2: D1 and D2 overlap (TX001). Both task polygons are larger than their
+        // parcels (TX012). Task T9 is marked fwy=1, so its fault (Z without photos) must not be reported. enc.db is the
+        // same package encrypted with an SM2 key pair.
         static readonly Lazy<(RulePackage p, string enc, string key)> Pkg = new Lazy<(RulePackage, string, string)>(() =>
         {
             var p = new RulePackage();
@@ -88,7 +89,7 @@ namespace Elrozo.RuleCheck.Tests
         public void StartSJSHCheck_finds_the_planted_faults_of_every_task_in_a_plain_and_an_encrypted_package()
         {
             var (p, enc, key) = Pkg.Value;
-            var planted = new[] { "JZ001:B", "TX001:" + T2 };
+            var planted = new[] { "JZ001:B", "TX001:" + T2, "TX012:" + T, "TX012:" + T2 };
             Assert.Equal(planted, Findings(RuleCheckOpertion.StartSJSHCheck(p.Db, p.Open())));
             Assert.Equal(planted, Findings(RuleCheckOpertion.StartSJSHCheck(enc, p.Open(), key)));
         }

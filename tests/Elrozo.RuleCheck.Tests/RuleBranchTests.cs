@@ -15,7 +15,7 @@ namespace Elrozo.RuleCheck.Tests
         static double[] Shift(double dx, params double[] ring) => ring.Select((v, i) => i % 2 == 0 ? v + dx : v).ToArray();
 
         [Fact]
-        public void TXSXJC_reports_density_area_and_angle_sub_codes_by_their_thresholds()
+        public void TXSXJC_sub_codes_and_TX012_report_by_their_thresholds()
         {
             var circle = Enumerable.Range(0, 301).Select(i => i % 300 * Math.PI / 150).SelectMany(a => new[] { 20 - 20 * Math.Cos(a), 20 * Math.Sin(a) }).ToArray();
             var sharp = new double[] { 0, 0, 60, 8, 60, 0, 0, 0 };    // 7.6 degrees at the origin
@@ -36,6 +36,12 @@ namespace Elrozo.RuleCheck.Tests
             Assert.Equal(new[] { "TX003:DENSE", "TX003:SPARSE", "TX005:SMALL", "TX005:TINY", "TX005A:TINY", "TX010:SHARP",
                     "TX011:STRIP", "TX101:NARROW", "TX102:BAND", "TX102:TINY", "TX105:TTQ" },
                 Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, new Dictionary<string, IFeatureClass>(), RuleType.图形属性规范性检查, Rules("TXSXJC"))));
+
+            // TX012: the parcels of task 0012 make up its TBMJ, but 8 ha of its polygon lie outside them.
+            const string T12 = "340100RW0012";
+            p.Parcel("PART", Rect(0, 1000, 400, 100), "0101", T12).Task(Rect(0, 1000, 400, 300), T12);
+            Assert.Equal(new[] { "TX012:" + T12 },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T12, p.Db, new Dictionary<string, IFeatureClass>(), RuleType.图形属性规范性检查, Rules("TX012"))));
         }
 
         [Fact]

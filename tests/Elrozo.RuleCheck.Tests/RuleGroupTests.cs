@@ -7,6 +7,11 @@ using static Elrozo.RuleCheck.Tests.RulePackage;
 
 namespace Elrozo.RuleCheck.Tests
 {
+    /// <summary>Tests that empty DLParams, as a fresh process has it, run alone.</summary>
+    [CollectionDefinition("DLParams", DisableParallelization = true)]
+    public class DLParamsCollection { }
+
+    [Collection("DLParams")]
     public class RuleGroupTests
     {
         const string T2 = "340100RW0002", T3 = "340100RW0003";
@@ -25,7 +30,7 @@ namespace Elrozo.RuleCheck.Tests
              .Parcel("F", Rect(200, 100, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")) // half in NYZXMTB: GFBQ201
              .Parcel("G", Rect(1000, 0, 40)).Photos("G")                              // outside JC_XZQ: XZQ001
              .Parcel("I", Rect(300, 100, 40), "0101", T, ("TBXHDM", "HDGD"), ("ZZSXDM", "WG")).Photos("I") // XH001, HDGD001
-             .Task(Rect(-10, -10, 360, 200))
+             .Task(Rect(-10, -10, 360, 200))                                          // larger than its parcels: TX012
              .Sql("INSERT INTO DTBGFBQGX VALUES ('F')");
             p.Parcel("H1", Rect(0, 1000, 40), "0101", T2).Photos("H1", 3, T2)        // photos, no pre-number: JZ005
              .Sql("UPDATE DTBDLTBGX SET TBYBH = '' WHERE BSM = 'H1'")
@@ -48,7 +53,7 @@ namespace Elrozo.RuleCheck.Tests
             return p;
         });
 
-        static readonly string[] Planted = { "BSM001:C", "GFBQ201:F", "HDGD001:I", "HFSX001:E", "JZ001:B", "TX001:" + T, "XH001:I", "XZQ001:G" };
+        static readonly string[] Planted = { "BSM001:C", "GFBQ201:F", "HDGD001:I", "HFSX001:E", "JZ001:B", "TX001:" + T, "TX012:" + T, "XH001:I", "XZQ001:G" };
 
         static List<Tuple<string>> Rules(params string[] names) => names.Select(n => new Tuple<string>(n)).ToList();
 
@@ -92,6 +97,15 @@ namespace Elrozo.RuleCheck.Tests
             Assert.Equal(new[] { "JZ001:H2" }, Findings(new DLSXYJZZPCheck_DTB { ExcuteRules = Rules("JZ001") }.ExcuteCheck(T2, p.Db, layers)));
             Assert.Equal(new[] { "CZC001:K1", "CZC002:K2", "CZC101:K4", "CZC201:K3", "CZC203:K2", "CZC203:K4" },
                 Findings(RuleCheckOpertion_DTB.StartCheck(T3, p.Db, layers, RuleType.城镇村属性上图检查)));
+            // A first call in a process finds DLParams empty: each entry fills it, so T3's parcels, all of valid codes, pass BN001.
+            var entries = new Func<List<RuleEntity>>[] {
+                () => RuleCheckOpertion.StartCheck(T3, p.Db, layers, RuleType.通用类表内逻辑性检查, Rules("BN001")),
+                () => RuleCheckOpertion_DTB.StartCheck(T3, p.Db, layers, RuleType.通用类表内逻辑性检查, Rules("BN001")) };
+            foreach (var entry in entries)
+            {
+                DLParams.DLBMDIC.Clear(); DLParams.ZZSCDIC.Clear(); DLParams.TBXHDMDIC.Clear();
+                Assert.Empty(Findings(entry()));
+            }
         }
     }
 }
