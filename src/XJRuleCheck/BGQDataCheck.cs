@@ -377,7 +377,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                 dlbmlist = new List<string>() { "0201", "0202", "0203", "0204" };
                 if (dlbmlist.Contains(dltbBGEntity.DLBM))
                 {
-                    LogicCheck(string.IsNullOrEmpty(dltbBGEntity.ZZSXDM), "地类图斑变更层地类为0201、0202、0203、0204，且标注林区种植园用地的不能标注种植属性！", Synopsis, code, dltbBGEntity.OBJECTID);
+                    LogicCheck(!string.IsNullOrEmpty(dltbBGEntity.ZZSXDM), "地类图斑变更层地类为0201、0202、0203、0204，且标注林区种植园用地的不能标注种植属性！", Synopsis, code, dltbBGEntity.OBJECTID);
                 }
             }
         }
@@ -877,8 +877,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         {
             if (istrue)
             {
-                // Where returns an enumerable and never null.
-                if (dataCheckResults.Where(x => x.Synopsis == Synopsis) == null)
+                if (!dataCheckResults.Any(x => x.Synopsis == Synopsis))
                     dataCheckResults.Add(new CheckResult() { ErrorDesc = ErrorDesc, Synopsis = Synopsis, ErrorCode = ErrorCode, ErrorLayer = IDataCheckName, ObjectID = ObjectID, ErrorType = EnumErrorType.错误, ErrorCategory = "Attribute" });
             }
         }

@@ -17,21 +17,25 @@ namespace Elrozo.RuleCheck.Tests
     public class ChangeLayerCheckTests
     {
         private const string Layer = "地类图斑变更层", LayerDTB = "单图斑地类图斑更新";
-        private const string PairError = "1001000200000001", ZzsxError = "1001000200000005", SharpAngle = "2001000399990018";
+        private const string PairError = "1001000200000001", ZzsxError = "1001000200000005", SharpAngle = "2001000399990018",
+            Fragment = "1001000200000013";
 
-        // OID 1 clean, 2 DLBM/DLMC pair not in the dictionary, 3 ZZSXDM not fit for farmland, 4 a 3.8° corner.
-        private static readonly (string dlbm, string dlmc, string zzsxdm, string zzsxmc, double[] ring)[] Features =
+        // OID 1 clean, 2 DLBM/DLMC pair not in the dictionary, 3 ZZSXDM not fit for farmland, 4 a 3.8° corner,
+        // 5 a 24 m2 orchard (fragment), 6 a forest-area orchard (LQYD) without planting attribute, clean.
+        private static readonly (string dlbm, string dlmc, string zzsxdm, string zzsxmc, string tbxhdm, string tbxhmc, double[] ring)[] Features =
         {
-            ("0101", "水田", "LS", "粮食作物", Square),
-            ("0101", "旱地", "LS", "粮食作物", Square),
-            ("0101", "水田", "JKHF", "即可恢复", Square),
-            ("0101", "水田", "LS", "粮食作物", new double[] { 0, 0, 60, 4, 60, 0, 0, 0 }),
+            ("0101", "水田", "LS", "粮食作物", "HDGD", "河道耕地", Square),
+            ("0101", "旱地", "LS", "粮食作物", "HDGD", "河道耕地", Square),
+            ("0101", "水田", "JKHF", "即可恢复", "HDGD", "河道耕地", Square),
+            ("0101", "水田", "LS", "粮食作物", "HDGD", "河道耕地", new double[] { 0, 0, 60, 4, 60, 0, 0, 0 }),
+            ("0201", "果园", "", "", "", "", new double[] { 0, 0, 0, 6, 4, 6, 4, 0, 0, 0 }),
+            ("0201", "果园", "", "", "LQYD", "林区种植园用地", Square),
         };
         private static double[] Square => new double[] { 0, 0, 0, 50, 50, 50, 50, 0, 0, 0 };
 
         [Theory]
-        [InlineData(Layer, new[] { "", PairError, ZzsxError, SharpAngle })]
-        [InlineData(LayerDTB, new[] { "", PairError, ZzsxError, "" })]
+        [InlineData(Layer, new[] { "", PairError, ZzsxError, SharpAngle, Fragment, "" })]
+        [InlineData(LayerDTB, new[] { "", PairError, ZzsxError, "", Fragment, "" })]
         public void FeatureCheck_reports_the_codes_of_one_feature_and_skips_graphics_for_the_attribute_only_layer(string alias, string[] expected)
         {
             IFeatureClass layer = Host(alias);
@@ -51,7 +55,7 @@ namespace Elrozo.RuleCheck.Tests
         {
             var parm = new CheckParametr { DataSource = Host(Layer), CheckType = CheckType.AttributeCheck | CheckType.GraphicCheck, RuleName = "" };
             new BGQDataCheck().FeatureClassCheck(parm);
-            Assert.Equal(new[] { "2:" + PairError, "3:" + ZzsxError, "4:" + SharpAngle }, parm.CheckResults.Select(r => r.ObjectID + ":" + r.ErrorCode));
+            Assert.Equal(new[] { "2:" + PairError, "3:" + ZzsxError, "4:" + SharpAngle, "5:" + Fragment }, parm.CheckResults.Select(r => r.ObjectID + ":" + r.ErrorCode));
             Assert.Contains("paths", parm.CheckResults.Single(r => r.ErrorCode == SharpAngle).ErrorArea);
         }
 
@@ -71,7 +75,7 @@ namespace Elrozo.RuleCheck.Tests
             command.CommandText = @"CREATE TABLE Sys_DicManage (ID INTEGER, ALIASNAME TEXT);
                 INSERT INTO Sys_DicManage VALUES (1,'DLDM'),(2,'TBXH'),(3,'ZZSX'),(4,'QSXZ'),(5,'GDPDJB');
                 CREATE TABLE Sys_DicDetail (ID INTEGER PRIMARY KEY, CODE TEXT, NAME TEXT, OWNERDIC INTEGER);
-                INSERT INTO Sys_DicDetail (CODE, NAME, OWNERDIC) VALUES ('0101','水田',1),('0103','旱地',1),('HDGD','河道耕地',2),
+                INSERT INTO Sys_DicDetail (CODE, NAME, OWNERDIC) VALUES ('0101','水田',1),('0103','旱地',1),('0201','果园',1),('HDGD','河道耕地',2),('LQYD','林区种植园用地',2),
                     ('LS','粮食作物',3),('JKHF','即可恢复',3),('10','国有土地所有权',4),('2','2级',5);";
             command.ExecuteNonQuery();
             return path;
@@ -95,14 +99,14 @@ namespace Elrozo.RuleCheck.Tests
                 fields.AddField(field);
             }
             IFeatureClass layer = workspace.CreateFeatureClass(alias, zone39, fields).FeatureClass;
-            foreach (var (dlbm, dlmc, zzsxdm, zzsxmc, ring) in Features)
+            foreach (var (dlbm, dlmc, zzsxdm, zzsxmc, tbxhdm, tbxhmc, ring) in Features)
             {
                 IFeature feature = layer.CreateFeature();
                 var polygon = new PolygonClass();
                 for (int i = 0; i < ring.Length; i += 2) polygon.AddPoint(new PointClass { X = 39500000 + ring[i], Y = 4400000 + ring[i + 1] });
                 feature.Shape = polygon;
-                var values = new Dictionary<string, object> { ["DLBM"] = dlbm, ["DLMC"] = dlmc, ["ZZSXDM"] = zzsxdm, ["ZZSXMC"] = zzsxmc, ["GDPDJB"] = "2",
-                    ["TBXHDM"] = "HDGD", ["TBXHMC"] = "河道耕地", ["QSXZ"] = "10", ["SFXML"] = "0" };
+                var values = new Dictionary<string, object> { ["DLBM"] = dlbm, ["DLMC"] = dlmc, ["ZZSXDM"] = zzsxdm, ["ZZSXMC"] = zzsxmc, ["GDPDJB"] = dlbm == "0101" ? "2" : "",
+                    ["TBXHDM"] = tbxhdm, ["TBXHMC"] = tbxhmc, ["QSXZ"] = "10", ["SFXML"] = "0" };
                 foreach (var v in values) feature.set_Value(feature.Fields.FindField(v.Key), v.Value);
                 feature.Store();
             }
