@@ -587,11 +587,11 @@ namespace Elrozo.RuleCheck.AEHelper
                 throw new Exception("无法分割除面和线之外的图形");
             }
             List<IFeature> results = new List<IFeature>();
-            //得到图斑的外接矩形
-            ITopologicalOperator4 topo = features.Shape.Envelope as ITopologicalOperator4;
+            //得到图斑的图形
+            ITopologicalOperator4 topo = features.Shape as ITopologicalOperator4;
             try
             {
-                //对图斑和矩形进行剪切
+                //对图斑进行剪切
                 IGeometry leftoutGeo;
                 IGeometry rightoutGeo;
                 topo.Cut(splitLine, out leftoutGeo, out rightoutGeo);
@@ -1239,11 +1239,11 @@ namespace Elrozo.RuleCheck.AEHelper
                 {
                     ESRI.ArcGIS.Geometry.IGeometryCollection geometryCollectionLine = pPolyline as ESRI.ArcGIS.Geometry.IGeometryCollection;
                     ESRI.ArcGIS.Geometry.ISegmentCollection segmentCollectionTemp;
-                    segmentCollectionTemp = new ESRI.ArcGIS.Geometry.RingClass();
                     ESRI.ArcGIS.Geometry.ISegment segmentTemp = null;
                     object miss = Type.Missing;
                     for (int k = 0; k < geometryCollectionLine.GeometryCount; k++)
                     {
+                        segmentCollectionTemp = new ESRI.ArcGIS.Geometry.RingClass();
                         ESRI.ArcGIS.Geometry.ISegmentCollection segmentCollection = (ESRI.ArcGIS.Geometry.ISegmentCollection)geometryCollectionLine.get_Geometry(k);
                         for (int j = 0; j < segmentCollection.SegmentCount; j++)
                         {

@@ -109,6 +109,29 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
+        public void FeatureAPI_splits_the_shape_and_builds_one_ring_per_closed_path()
+        {
+            const double X = 39500000, Y = 3500000;
+            T Shape<T>(params double[] xy) where T : IPointCollection, new()
+            {
+                var shape = new T();
+                for (int i = 0; i < xy.Length; i += 2) shape.AddPoint(new PointClass { X = X + xy[i], Y = Y + xy[i + 1] });
+                return shape;
+            }
+            var api = Layers.Create(Path.Combine(TestPackage.NewFolder(), "split.gdb"), "DLTB", ("0101", (IGeometry)Shape<PolygonClass>(0, 0, 0, 100, 100, 0, 0, 0)));
+            var triangle = Assert.Single(api.OpenFeatureClass("DLTB").QueryFeatures(null));
+            var pieces = FeatureAPI.SplitFeature(triangle, Shape<PolylineClass>(50, -10, 50, 110));
+            Assert.Equal(new[] { 1250.0, 3750.0 }, pieces.Select(f => Math.Round(((IArea)f.Shape).Area, 6)).OrderBy(a => a));
+
+            var paths = new PolylineClass();
+            paths.AddGeometry(Shape<PathClass>(0, 0, 0, 10, 10, 10, 10, 0, 0, 0));
+            paths.AddGeometry(Shape<PathClass>(20, 0, 20, 10, 30, 10, 30, 0, 20, 0));
+            var polygon = (IPolygon)FeatureAPI.ConstructPolygonFromPolyline(paths);
+            Assert.Equal(2, ((IGeometryCollection)polygon).GeometryCount);
+            Assert.Equal(200, ((IArea)polygon).Area, 6);
+        }
+
+        [Fact]
         public void Shapefile_folder_is_read_and_written()
         {
             string dir = TestPackage.NewFolder();
