@@ -300,21 +300,35 @@ namespace ESRI.ArcGIS.Geometry
         }
     }
 
-    /// <summary>A path of vertices; the base of rings and of the parts of polylines.</summary>
-    public class PathClass : GeometryBase, IPath, IPointCollection, ISegmentCollection
+    /// <summary>A geometry of one list of vertices: the base of paths (and so rings) and of multipoints.</summary>
+    public abstract class PointListBase : GeometryBase, IPointCollection
     {
         internal readonly List<IPoint> Points = new List<IPoint>();
-        public override esriGeometryType GeometryType => esriGeometryType.esriGeometryPath;
-        public override esriGeometryDimension Dimension => esriGeometryDimension.esriGeometry1Dimension;
         public override bool IsEmpty => Points.Count == 0;
         public override void SetEmpty() { Points.Clear(); }
         internal override IEnumerable<IGeometry> Children => Points;
-        public override IClone Clone() { var c = (PathClass)Activator.CreateInstance(GetType()); CopyPointsTo(c); return c; }
-        protected void CopyPointsTo(PathClass target)
+        public override IClone Clone()
         {
-            target.SpatialReference = SpatialReference;
-            target.Points.AddRange(Points.Select(p => (IPoint)((IClone)p).Clone()));
+            var c = (PointListBase)Activator.CreateInstance(GetType());
+            c.SpatialReference = SpatialReference;
+            c.Points.AddRange(Points.Select(p => (IPoint)((IClone)p).Clone()));
+            return c;
         }
+        public int PointCount => Points.Count;
+        public IPoint get_Point(int index) => Points[index];
+        // Vertices are stored as copies, as ArcObjects stores coordinates: a caller may reuse its point object.
+        public void AddPoint(IPoint point) { Points.Add(Copy(point, SpatialReference)); IsKnownSimple = false; }
+        public void AddPoint(IPoint point, ref object before, ref object after) { AddPoint(point); }
+        public void AddPoint(IPoint point, object before, object after) { AddPoint(point); }
+        public void AddPointCollection(IPointCollection points) { for (int i = 0; i < points.PointCount; i++) AddPoint(points.get_Point(i)); }
+        public void SetPointCollection(IPointCollection points) { Points.Clear(); AddPointCollection(points); }
+    }
+
+    /// <summary>A path of vertices; the base of rings and of the parts of polylines.</summary>
+    public class PathClass : PointListBase, IPath, ISegmentCollection
+    {
+        public override esriGeometryType GeometryType => esriGeometryType.esriGeometryPath;
+        public override esriGeometryDimension Dimension => esriGeometryDimension.esriGeometry1Dimension;
         public virtual double Length
         {
             get { double sum = 0; for (int i = 1; i < Points.Count; i++) sum += Distance(Points[i - 1], Points[i]); return sum; }
@@ -327,14 +341,6 @@ namespace ESRI.ArcGIS.Geometry
             line.Parts.Add(this);
             line.SplitAtPoint(splitPoint, projectOnto, false, out splitHappened, out newPartIndex, out newSegmentIndex);
         }
-        public int PointCount => Points.Count;
-        public IPoint get_Point(int index) => Points[index];
-        // Vertices are stored as copies, as ArcObjects stores coordinates: a caller may reuse its point object.
-        public void AddPoint(IPoint point) { Points.Add(Copy(point, SpatialReference)); IsKnownSimple = false; }
-        public void AddPoint(IPoint point, ref object before, ref object after) { AddPoint(point); }
-        public void AddPoint(IPoint point, object before, object after) { AddPoint(point); }
-        public void AddPointCollection(IPointCollection points) { for (int i = 0; i < points.PointCount; i++) AddPoint(points.get_Point(i)); }
-        public void SetPointCollection(IPointCollection points) { Points.Clear(); AddPointCollection(points); }
         public int SegmentCount => Math.Max(0, Points.Count - 1);
         public ISegment get_Segment(int index) { var l = new LineClass { SpatialReference = SpatialReference }; l.PutCoords(Points[index], Points[index + 1]); return l; }
         public void AddSegment(ISegment segment, ref object before, ref object after)
@@ -569,15 +575,10 @@ namespace ESRI.ArcGIS.Geometry
         public IPoint LabelPoint => NtsBridge.FromNts(NtsBridge.ToNts(this).InteriorPoint, esriGeometryType.esriGeometryPoint, SpatialReference) as IPoint;
     }
 
-    public class MultipointClass : GeometryBase, IPointCollection, IConstructMultipoint
+    public class MultipointClass : PointListBase, IConstructMultipoint
     {
-        internal readonly List<IPoint> Points = new List<IPoint>();
         public override esriGeometryType GeometryType => esriGeometryType.esriGeometryMultipoint;
         public override esriGeometryDimension Dimension => esriGeometryDimension.esriGeometry0Dimension;
-        public override bool IsEmpty => Points.Count == 0;
-        public override void SetEmpty() { Points.Clear(); }
-        internal override IEnumerable<IGeometry> Children => Points;
-        public override IClone Clone() { var c = new MultipointClass { SpatialReference = SpatialReference }; c.Points.AddRange(Points.Select(p => (IPoint)((IClone)p).Clone())); return c; }
         internal override void Assign(IGeometry source) { Points.Clear(); Points.AddRange(((MultipointClass)source).Points); }
         internal override esriNonSimpleReasonEnum NonSimpleReason() =>
             Points.Select(p => (p.X, p.Y)).Distinct().Count() < Points.Count ? esriNonSimpleReasonEnum.esriNonSimpleDuplicateVertex : esriNonSimpleReasonEnum.esriNonSimpleOK;
@@ -587,13 +588,6 @@ namespace ESRI.ArcGIS.Geometry
             Points.RemoveAll(p => !seen.Add((p.X, p.Y)));
             IsKnownSimple = true;
         }
-        public int PointCount => Points.Count;
-        public IPoint get_Point(int index) => Points[index];
-        public void AddPoint(IPoint point) { Points.Add(Copy(point, SpatialReference)); IsKnownSimple = false; }
-        public void AddPoint(IPoint point, ref object before, ref object after) { AddPoint(point); }
-        public void AddPoint(IPoint point, object before, object after) { AddPoint(point); }
-        public void AddPointCollection(IPointCollection points) { for (int i = 0; i < points.PointCount; i++) AddPoint(points.get_Point(i)); }
-        public void SetPointCollection(IPointCollection points) { Points.Clear(); AddPointCollection(points); }
         // Only curve segments are divided by the callers, and the stand-in has none.
         public void ConstructDivideEqual(ICurve curve, int numPoints) => throw new NotSupportedException("ConstructDivideEqual");
     }
