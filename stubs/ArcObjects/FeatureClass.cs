@@ -344,18 +344,18 @@ namespace ESRI.ArcGIS.Geodatabase
             return Values[index] ?? DBNull.Value;
         }
 
-        /// <summary>Sets a value; values for the OID and for fields the geodatabase keeps (SHAPE_Length, SHAPE_Area) are ignored.</summary>
+        /// <summary>Sets a value; the OID and fields the geodatabase keeps (SHAPE_Length, SHAPE_Area) are not editable and raise.</summary>
         public virtual void set_Value(int index, object value)
         {
             var d = Owner.Defs[index];
-            if (!d.Editable) return;
+            if (!d.Editable) throw Gdb.Error("The field " + d.Name + " is not editable.");
             Gdb.ToDb(d.Type, value);
             Values[index] = value is DBNull ? null : value;
         }
 
         public void Store()
         {
-            if (deleted) return;
+            if (deleted) throw Gdb.Error("The row has been deleted.");
             oid = Owner.Ws.Run(c => Owner.Write(c, oid, get_Value));
             Owner.Ws.Changed(Owner);
         }
