@@ -530,9 +530,10 @@ namespace Elrozo.RuleCheck.AEHelper
 
                     for (int i = 0; i < newFeature.Fields.FieldCount; i++)
                     {
-                        // Unlike the insert paths, non-editable fields are not skipped here, so a
-                        // read-only field with a matching name and type will make set_Value throw.
+                        // As in the insert paths, non-editable fields (OID, shape length and
+                        // area) are skipped, since set_Value on them throws.
                         IField field = newFeature.Fields.get_Field(i);
+                        if (!field.Editable) continue;
                         if (field.Name.ToUpper() == "SHAPE") continue;
                         var index = pFeature.Fields.FindField(field.Name);
                         if (index == -1) continue;
@@ -566,10 +567,8 @@ namespace Elrozo.RuleCheck.AEHelper
                 if (FeatureClass != null)
                 {
                     IFeature pFeature = FeatureClass.GetFeature(OID);
+                    // Delete removes the row at once; a Store after it would throw.
                     pFeature.Delete();
-                    // Store after Delete is kept to commit the deletion in the same way as the
-                    // other edits in this class.
-                    pFeature.Store();
                     rf = true;
                 }
                 return rf;
@@ -611,9 +610,8 @@ namespace Elrozo.RuleCheck.AEHelper
             }
             finally
             {
-                // Always drops back to a shared lock, even on the early return when schemaLock is
-                // null, which then throws a NullReferenceException.
-                schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                // Always drops back to a shared lock, unless there is no schema lock at all.
+                schemaLock?.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 
@@ -651,7 +649,7 @@ namespace Elrozo.RuleCheck.AEHelper
             }
             finally
             {
-                schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                schemaLock?.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 
@@ -679,7 +677,7 @@ namespace Elrozo.RuleCheck.AEHelper
             }
             finally
             {
-                schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                schemaLock?.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 

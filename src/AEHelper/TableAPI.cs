@@ -130,13 +130,13 @@ namespace Elrozo.RuleCheck.AEHelper
                         }
                         else if (temp.Type == esriFieldType.esriFieldTypeInteger)
                         {
-                            // Integer fields need a long and small integer fields an int, so
-                            // callers must box values with these exact types.
-                            if (!(pDic[temp.Name] is long)) continue;
+                            // Integer fields take an int or a long and small integer fields a
+                            // short or an int; other boxed types are skipped.
+                            if (!(pDic[temp.Name] is int || pDic[temp.Name] is long)) continue;
                         }
                         else if (temp.Type == esriFieldType.esriFieldTypeSmallInteger)
                         {
-                            if (!(pDic[temp.Name] is int)) continue;
+                            if (!(pDic[temp.Name] is short || pDic[temp.Name] is int)) continue;
                         }
                         rows.set_Value(i, pDic[temp.Name]);
                     }
@@ -175,9 +175,9 @@ namespace Elrozo.RuleCheck.AEHelper
                 if (_CurrentTable != null)
                 {
                     IRow pRow = _CurrentTable.GetRow(OID);
-                    // Throws if the OID is not found; Store follows Delete to commit the removal.
+                    // Throws if the OID is not found; Delete removes the row at once, so no Store
+                    // follows it.
                     pRow.Delete();
-                    pRow.Store();
                     rf = true;
                 }
                 return rf;

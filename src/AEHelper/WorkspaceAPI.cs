@@ -244,8 +244,8 @@ namespace Elrozo.RuleCheck.AEHelper
         /// <returns></returns>
         public Dictionary<string, string> GetDataSetAndFeatureClassName(esriDatasetType pDatasetType)
         {
-            // Dictionary.Add throws when a key repeats. Each dataset adds its browse name, and for
-            // non-dataset types it also adds an alias or browse name.
+            // Each dataset adds its browse name, and for non-dataset types it also adds an alias
+            // or browse name; a key already present is skipped, so the first entry wins.
             Dictionary<string, string> dic = new Dictionary<string, string>();
             var itp = _CurrentWorkspace.get_Datasets(pDatasetType);
             if (itp == null)
@@ -257,9 +257,12 @@ namespace Elrozo.RuleCheck.AEHelper
                 if (pDatasetType != esriDatasetType.esriDTFeatureDataset)
                 {
                     IFeatureClass fc = pDataset as IFeatureClass;
-                    dic.Add((fc == null) ? pDataset.BrowseName : fc.AliasName, string.IsNullOrWhiteSpace(pDataset.BrowseName) ? pDataset.Name : pDataset.BrowseName);
+                    string key = (fc == null) ? pDataset.BrowseName : fc.AliasName;
+                    if (!dic.Keys.Contains(key))
+                        dic.Add(key, string.IsNullOrWhiteSpace(pDataset.BrowseName) ? pDataset.Name : pDataset.BrowseName);
                 }
-                dic.Add(pDataset.BrowseName, pDataset.BrowseName);
+                if (!dic.Keys.Contains(pDataset.BrowseName))
+                    dic.Add(pDataset.BrowseName, pDataset.BrowseName);
                 pDataset = itp.Next();
             }
             return dic;

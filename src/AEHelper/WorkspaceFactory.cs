@@ -92,11 +92,10 @@ namespace Elrozo.RuleCheck.AEHelper
             IFieldsEdit pFieldsEdit = pReqFields as IFieldsEdit;
             List<string> names = new List<string>();//字段改名后可能重名
 
-            // The shape definition is copied from the source field named "Shape"; if the source
-            // has no field by that exact name, FindField returns -1 and get_Field fails.
+            // The shape definition is copied from the source's geometry field, whatever its name.
             if (pReqFields.get_Field(1).Type == esriFieldType.esriFieldTypeGeometry)
             {
-                IFieldEdit edit1 = pFields.get_Field(pFields.FindField("Shape")) as IFieldEdit;
+                IFieldEdit edit1 = pFields.get_Field(Enumerable.Range(0, pFields.FieldCount).First(i => pFields.get_Field(i).Type == esriFieldType.esriFieldTypeGeometry)) as IFieldEdit;
                 IFieldEdit edit2 = pReqFields.get_Field(1) as IFieldEdit;
                 edit2.Name_2 = "Shape";
                 edit2.Type_2 = esriFieldType.esriFieldTypeGeometry;

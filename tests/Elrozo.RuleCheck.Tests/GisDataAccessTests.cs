@@ -132,6 +132,49 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
+        public void Features_and_rows_are_updated_and_deleted_and_names_listed()
+        {
+            var ws = Layers.Create(Path.Combine(TestPackage.NewFolder(), "edit.gdb"), "DLTB", ("0101", Layers.Rect(0, 0, 100, 100)), ("0201", Layers.Rect(200, 0, 300, 100)));
+            var dltb = ws.OpenFeatureClass("DLTB");
+            var parcel = dltb.GetFeature(1);
+            parcel.Shape = Layers.Rect(0, 0, 50, 100);
+            parcel.set_Value(parcel.Fields.FindField("DLBM"), "0102");
+            Assert.True(dltb.UpdateFeature(parcel));
+            Assert.True(dltb.DelFeatures(2));
+            var kept = Assert.Single(dltb.QueryFeatures(null));
+            Assert.Equal(new[] { "0102" }, Layers.Codes(new[] { kept }));
+            Assert.Equal(5000, ((IArea)kept.Shape).Area, 6);
+            var none = new FeatureClassAPI(null);
+            Assert.False(none.AddField(new FieldClass { Name_2 = "BZ", Type_2 = esriFieldType.esriFieldTypeString }));
+            Assert.False(none.AddField("BZ", esriFieldType.esriFieldTypeString, "备注"));
+            Assert.False(none.DeleteField("BZ"));
+
+            var fields = new FieldsClass();
+            fields.AddField(new FieldClass { Name_2 = "OBJECTID", Type_2 = esriFieldType.esriFieldTypeOID });
+            fields.AddField(new FieldClass { Name_2 = "SL", Type_2 = esriFieldType.esriFieldTypeInteger });
+            fields.AddField(new FieldClass { Name_2 = "XH", Type_2 = esriFieldType.esriFieldTypeSmallInteger });
+            var table = ws.CreateTable("TJ", fields);
+            Assert.Equal(1, table.AddRow(new Dictionary<string, object> { { "SL", 3 }, { "XH", (short)2 } }));
+            Assert.Equal(2, table.AddRow(new Dictionary<string, object> { { "SL", 4 } }));
+            var row = table.ITable.GetRow(1);
+            Assert.Equal(new object[] { 3, (short)2 }, new[] { row.get_Value(1), row.get_Value(2) });
+            Assert.True(table.DelRow(2));
+            Assert.Equal(1, table.ITable.RowCount(null));
+            Assert.Equal(new[] { "TJ" }, ws.GetDataSetAndFeatureClassName(esriDatasetType.esriDTTable).Keys);
+            Assert.Equal(new[] { "DLTB" }, ws.GetDataSetAndFeatureClassName(esriDatasetType.esriDTFeatureClass).Keys);
+
+            var source = new FieldsClass();
+            source.AddField(new FieldClass { Name_2 = "OBJECTID", Type_2 = esriFieldType.esriFieldTypeOID });
+            source.AddField(new FieldClass { Name_2 = "GEOMETRY", Type_2 = esriFieldType.esriFieldTypeGeometry,
+                GeometryDef_2 = new GeometryDefClass { GeometryType_2 = esriGeometryType.esriGeometryPolyline, SpatialReference_2 = Layers.Zone39 } });
+            source.AddField(new FieldClass { Name_2 = "DLBM", Type_2 = esriFieldType.esriFieldTypeString, Length_2 = 10 });
+            var lines = new WorkspaceFactory().CreateFeatureClass((IFeatureWorkspace)ws.CurrentWorkspace, null, source, "XZDW", enumDataOutputFormat.FGDB);
+            Assert.Equal(esriGeometryType.esriGeometryPolyline, lines.ShapeType);
+            Assert.Equal(4527, ((IGeoDataset)lines).SpatialReference.FactoryCode);
+            Assert.NotEqual(-1, lines.FindField("DLBM"));
+        }
+
+        [Fact]
         public void Shapefile_folder_is_read_and_written()
         {
             string dir = TestPackage.NewFolder();
