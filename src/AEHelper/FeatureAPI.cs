@@ -1149,14 +1149,14 @@ namespace Elrozo.RuleCheck.AEHelper
                         throw new Exception("地类图斑要素类中未找到【ZLDWDM】字段！");
                     }
                     var ZLDWDM = pFeature.get_Value(index);
-                    if (ZLDWDM == null) throw new Exception("坐落单位代码为空！");
+                    if (ZLDWDM == null || ZLDWDM is DBNull) throw new Exception("坐落单位代码为空！");
                     index = pFeature.Fields.FindField("QSDWDM");
                     if (index == -1)
                     {
                         throw new Exception("地类图斑要素类中未找到【QSDWDM】字段！");
                     }
                     var QSDWDM = pFeature.get_Value(index);
-                    if (QSDWDM == null) throw new Exception("权属单位代码为空！");
+                    if (QSDWDM == null || QSDWDM is DBNull) throw new Exception("权属单位代码为空！");
                     if (pFeatureInfos.Count == 0)
                     {
                         FeatureInfo info = new FeatureInfo();

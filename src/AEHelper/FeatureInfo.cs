@@ -713,6 +713,7 @@ namespace Elrozo.RuleCheck.AEHelper
         {
             IFeatureCursor pCursor = null;
             IFeatureCursor pFeatureCursor = null;
+            IFeatureBuffer pBuffer = null;
             try
             {
                 if (this.FeatureClass == null || pFc == null) return false;
@@ -741,7 +742,7 @@ namespace Elrozo.RuleCheck.AEHelper
                 IFeature pFeature = null;
                 // One buffer is reused for every insert; fields not in the map keep whatever value
                 // was set earlier, which for mapped fields is always overwritten.
-                IFeatureBuffer pBuffer = pFc.CreateFeatureBuffer();
+                pBuffer = pFc.CreateFeatureBuffer();
                 pFeatureCursor = pFc.Insert(true);
                 while ((pFeature = pCursor.NextFeature()) != null)
                 {
@@ -765,13 +766,19 @@ namespace Elrozo.RuleCheck.AEHelper
                     pFeatureCursor.InsertFeature(pBuffer);
                 }
                 // Without Flush the buffered inserts may never be written. Cursors and buffer are
-                // not released here.
+                // released in finally.
                 pFeatureCursor.Flush();
                 return true;
             }
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (pCursor != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
+                if (pFeatureCursor != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
+                if (pBuffer != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(pBuffer);
             }
         }
     }

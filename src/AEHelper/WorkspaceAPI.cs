@@ -796,8 +796,8 @@ namespace Elrozo.RuleCheck.AEHelper
                     }
                     else
                     {
-                        // At the top level the match is exact and case-sensitive.
-                        if (pDatasetName_FC.Name.Equals(featureClassName))
+                        // At the top level the match ignores case too.
+                        if (pDatasetName_FC.Name.Equals(featureClassName, StringComparison.CurrentCultureIgnoreCase))
                         {
                             return true;
                         }

@@ -83,7 +83,7 @@ namespace Elrozo.RuleCheck.AEHelper
             IFieldChecker pFieldChecker = new FieldCheckerClass();
             IFields outFields = null;
             pFieldChecker.ValidateWorkspace = pFeatureWorkspace as IWorkspace;
-            outFields = pFields;
+            pFieldChecker.Validate(pFields, out IEnumFieldError pEnumFieldError, out outFields);
 
 
             // The required fields of a simple feature class description are the base of the new
@@ -125,8 +125,8 @@ namespace Elrozo.RuleCheck.AEHelper
                     field.Type==esriFieldType.esriFieldTypeGeometry||
                     field.Name.ToUpper() == "LAST_EDITED_USER") continue;
                 IFieldEdit item = field as IFieldEdit;
-                // The source field object is edited in place here and then added directly, so
-                // renaming it also changes the caller's field set.
+                // The checked field object is edited in place here and then added directly, so
+                // renaming it also changes the caller's field set when the checker kept it.
                 item.Length_2 = field.Length;
                 // For Access output, names longer than 10 characters are cut to their first 10.
                 // Clashes are resolved by overwriting the tail with a counter: "PARCEL_CODE_A"
@@ -283,6 +283,10 @@ namespace Elrozo.RuleCheck.AEHelper
 
             if (pValidatedFields == null)
                 return null;
+            // The shape field takes the requested spatial reference.
+            int shapeIndex = pValidatedFields.FindField(pFCDescr.ShapeFieldName);
+            if (pSpatialReference != null && shapeIndex != -1)
+                ((IGeometryDefEdit)pValidatedFields.get_Field(shapeIndex).GeometryDef).SpatialReference_2 = pSpatialReference;
 
             IFeatureClass pAnnoFeatureClass = null;
 
