@@ -530,9 +530,10 @@ namespace Elrozo.RuleCheck.AEHelper
 
                     for (int i = 0; i < newFeature.Fields.FieldCount; i++)
                     {
-                        // Unlike the insert paths, non-editable fields are not skipped here, so a
-                        // read-only field with a matching name and type will make set_Value throw.
+                        // As in the insert paths, non-editable fields (OID, shape length and
+                        // area) are skipped, since set_Value on them throws.
                         IField field = newFeature.Fields.get_Field(i);
+                        if (!field.Editable) continue;
                         if (field.Name.ToUpper() == "SHAPE") continue;
                         var index = pFeature.Fields.FindField(field.Name);
                         if (index == -1) continue;
@@ -566,10 +567,8 @@ namespace Elrozo.RuleCheck.AEHelper
                 if (FeatureClass != null)
                 {
                     IFeature pFeature = FeatureClass.GetFeature(OID);
+                    // Delete removes the row at once; a Store after it would throw.
                     pFeature.Delete();
-                    // Store after Delete is kept to commit the deletion in the same way as the
-                    // other edits in this class.
-                    pFeature.Store();
                     rf = true;
                 }
                 return rf;
@@ -611,9 +610,8 @@ namespace Elrozo.RuleCheck.AEHelper
             }
             finally
             {
-                // Always drops back to a shared lock, even on the early return when schemaLock is
-                // null, which then throws a NullReferenceException.
-                schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                // Always drops back to a shared lock, unless there is no schema lock at all.
+                schemaLock?.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 
@@ -651,7 +649,7 @@ namespace Elrozo.RuleCheck.AEHelper
             }
             finally
             {
-                schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                schemaLock?.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 
@@ -679,7 +677,7 @@ namespace Elrozo.RuleCheck.AEHelper
             }
             finally
             {
-                schemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                schemaLock?.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 
@@ -715,6 +713,7 @@ namespace Elrozo.RuleCheck.AEHelper
         {
             IFeatureCursor pCursor = null;
             IFeatureCursor pFeatureCursor = null;
+            IFeatureBuffer pBuffer = null;
             try
             {
                 if (this.FeatureClass == null || pFc == null) return false;
@@ -743,7 +742,7 @@ namespace Elrozo.RuleCheck.AEHelper
                 IFeature pFeature = null;
                 // One buffer is reused for every insert; fields not in the map keep whatever value
                 // was set earlier, which for mapped fields is always overwritten.
-                IFeatureBuffer pBuffer = pFc.CreateFeatureBuffer();
+                pBuffer = pFc.CreateFeatureBuffer();
                 pFeatureCursor = pFc.Insert(true);
                 while ((pFeature = pCursor.NextFeature()) != null)
                 {
@@ -767,13 +766,19 @@ namespace Elrozo.RuleCheck.AEHelper
                     pFeatureCursor.InsertFeature(pBuffer);
                 }
                 // Without Flush the buffered inserts may never be written. Cursors and buffer are
-                // not released here.
+                // released in finally.
                 pFeatureCursor.Flush();
                 return true;
             }
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (pCursor != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
+                if (pFeatureCursor != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
+                if (pBuffer != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(pBuffer);
             }
         }
     }

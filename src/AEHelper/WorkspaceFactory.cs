@@ -83,7 +83,7 @@ namespace Elrozo.RuleCheck.AEHelper
             IFieldChecker pFieldChecker = new FieldCheckerClass();
             IFields outFields = null;
             pFieldChecker.ValidateWorkspace = pFeatureWorkspace as IWorkspace;
-            outFields = pFields;
+            pFieldChecker.Validate(pFields, out IEnumFieldError pEnumFieldError, out outFields);
 
 
             // The required fields of a simple feature class description are the base of the new
@@ -92,11 +92,10 @@ namespace Elrozo.RuleCheck.AEHelper
             IFieldsEdit pFieldsEdit = pReqFields as IFieldsEdit;
             List<string> names = new List<string>();//字段改名后可能重名
 
-            // The shape definition is copied from the source field named "Shape"; if the source
-            // has no field by that exact name, FindField returns -1 and get_Field fails.
+            // The shape definition is copied from the source's geometry field, whatever its name.
             if (pReqFields.get_Field(1).Type == esriFieldType.esriFieldTypeGeometry)
             {
-                IFieldEdit edit1 = pFields.get_Field(pFields.FindField("Shape")) as IFieldEdit;
+                IFieldEdit edit1 = pFields.get_Field(Enumerable.Range(0, pFields.FieldCount).First(i => pFields.get_Field(i).Type == esriFieldType.esriFieldTypeGeometry)) as IFieldEdit;
                 IFieldEdit edit2 = pReqFields.get_Field(1) as IFieldEdit;
                 edit2.Name_2 = "Shape";
                 edit2.Type_2 = esriFieldType.esriFieldTypeGeometry;
@@ -126,8 +125,8 @@ namespace Elrozo.RuleCheck.AEHelper
                     field.Type==esriFieldType.esriFieldTypeGeometry||
                     field.Name.ToUpper() == "LAST_EDITED_USER") continue;
                 IFieldEdit item = field as IFieldEdit;
-                // The source field object is edited in place here and then added directly, so
-                // renaming it also changes the caller's field set.
+                // The checked field object is edited in place here and then added directly, so
+                // renaming it also changes the caller's field set when the checker kept it.
                 item.Length_2 = field.Length;
                 // For Access output, names longer than 10 characters are cut to their first 10.
                 // Clashes are resolved by overwriting the tail with a counter: "PARCEL_CODE_A"
@@ -284,6 +283,10 @@ namespace Elrozo.RuleCheck.AEHelper
 
             if (pValidatedFields == null)
                 return null;
+            // The shape field takes the requested spatial reference.
+            int shapeIndex = pValidatedFields.FindField(pFCDescr.ShapeFieldName);
+            if (pSpatialReference != null && shapeIndex != -1)
+                ((IGeometryDefEdit)pValidatedFields.get_Field(shapeIndex).GeometryDef).SpatialReference_2 = pSpatialReference;
 
             IFeatureClass pAnnoFeatureClass = null;
 
