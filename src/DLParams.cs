@@ -162,10 +162,10 @@ namespace Elrozo.RuleCheck
         public static readonly string ld_dlbms = "'0301','0302','0303','0304','0305','0306','0307','03','0301K','0302K','0307K'";
         public static readonly string cd_dlbms = "'04','0401','0402','0403','0403K','0404'";
         public static readonly string mcd_dlbms = "'0401','0403','0403K'";
-        public static readonly string sfyd_dlbms = "'05'";
-        public static readonly string gkccyd_dlbms = "'06','06H1','0602','0603'";
+        public static readonly string sfyd_dlbms = "'05','05H1','0508'";
+        public static readonly string gkccyd_dlbms = "'06','0601','0602','0603'";
         public static readonly string zzyd_dlbms = "'07','0701','0702'";
-        public static readonly string gggl_dlbms = "'08','08H1','08H2','0809','0810','08H2A'";
+        public static readonly string gggl_dlbms = "'08','08H1','08H2','0809','0810','08H2A','0810A'";
         public static readonly string tsyd_dlbms = "'09','0901','0902','0903','0904','0905','0906'";
         public static readonly string jtys_dlbms = "'10','1001','1002','1003','1004','1005','1006','1007','1008','1009'";
         public static readonly string sysl_dlbms = "'11','1101','1102','1103','1104','1105','1106','1107','1108','1109','1110','1104A','1107A'";
