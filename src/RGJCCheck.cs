@@ -464,7 +464,7 @@ namespace Elrozo.RuleCheck
                         re.ErrorTip = "道路附属设施图斑上图情况待核查";
                         re.ErrorType = "三类错误（人工核查）";
                         re.RuleCode = "DL303";
-                        re.RuleName = "一般道路图斑检查";
+                        re.RuleName = "道路附属设施图斑检查";
 
                         rstList.Add(re);
                     }
@@ -474,7 +474,7 @@ namespace Elrozo.RuleCheck
             }
             catch (Exception ex)
             {
-                RuleEntity re = new RuleEntity() { CheckObject = "DTBDLTBGX", ErrorId = "规则检查失败：" + ex.Message, ErrorTip = "道路附属设施图斑上图情况待核查", ErrorType = "三类错误（人工核查）", RuleCode = "DL303", RuleName = "一般道路图斑检查" };
+                RuleEntity re = new RuleEntity() { CheckObject = "DTBDLTBGX", ErrorId = "规则检查失败：" + ex.Message, ErrorTip = "道路附属设施图斑上图情况待核查", ErrorType = "三类错误（人工核查）", RuleCode = "DL303", RuleName = "道路附属设施图斑检查" };
                 rstList.Add(re);
             }
             return rstList;
@@ -634,9 +634,9 @@ namespace Elrozo.RuleCheck
             try
             {
                 // Flags garden, forest, grass and pond codes whose recovery attribute ZZSXDM is
-                // empty or NULL. Parcels with TBXHDM equal to LQYD are excluded. A NULL TBXHDM
-                // also fails the NOT IN test, so those parcels are not returned either.
-                string sql = "SELECT BSM FROM DTBDLTBGX WHERE  TBBSM='" + SqlText(TBBSM) + "' and (DDTCBZ NOT IN ('1301','1302','1303','1304','1306','1307','1308') OR DDTCBZ IS NULL) AND (DLBM LIKE '02%' OR DLBM in ('0301','0301K','0302','0302K','0305','0307','0307K','0403K','0404A','1104','1104A','1104K')) AND (ZZSXDM='' OR ZZSXDM IS NULL) AND  TBXHDM NOT IN ('LQYD')";
+                // empty or NULL. Parcels with TBXHDM equal to LQYD are excluded; a NULL TBXHDM
+                // counts as empty, so those parcels are returned.
+                string sql = "SELECT BSM FROM DTBDLTBGX WHERE  TBBSM='" + SqlText(TBBSM) + "' and (DDTCBZ NOT IN ('1301','1302','1303','1304','1306','1307','1308') OR DDTCBZ IS NULL) AND (DLBM LIKE '02%' OR DLBM in ('0301','0301K','0302','0302K','0305','0307','0307K','0403K','0404A','1104','1104A','1104K')) AND (ZZSXDM='' OR ZZSXDM IS NULL) AND  ifnull(TBXHDM,'') NOT IN ('LQYD')";
 
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt != null)

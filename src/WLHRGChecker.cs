@@ -314,7 +314,7 @@ namespace Elrozo.RuleCheck
         private string BCGD002()
         {
             string sql = "select 1 from DTBDLTBGX A where A.BSM='" + _bgfwbsm + "' " +
-                        "and TBLX='BGCG' and dlbm in ('0101','0102','0103') and (ddtcbz is null or ddtcbz='')";
+                        "and TBLX='BCGD' and dlbm in ('0101','0102','0103') and (ddtcbz is null or ddtcbz='')";
 
             DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(_dbpath, sql, "");
 
@@ -735,12 +735,12 @@ namespace Elrozo.RuleCheck
         /// <returns></returns>
         private string SX301()
         {
-            // DLBM LIKE '02%' matches every class code that starts with 02. TBXHDM NOT IN is
-            // unknown for a NULL value, so parcels with no TBXHDM never hit this rule.
+            // DLBM LIKE '02%' matches every class code that starts with 02. A NULL TBXHDM counts
+            // as empty, so only LQYD parcels are left out.
             string sql = "SELECT BSM FROM DTBDLTBGX WHERE  BSM='" + _bgfwbsm + "' and (DDTCBZ NOT IN ('1301','1302','1303','1304','1306','1307','1308') OR DDTCBZ IS NULL) " +
                         "AND (DLBM LIKE '02%' OR " +
                         "DLBM in ('0301','0301K','0302','0302K','0305','0307','0307K','0403K','0404A','1104','1104A','1104K')) " +
-                        "AND (ZZSXDM='' OR ZZSXDM IS NULL) AND  TBXHDM NOT IN ('LQYD')";
+                        "AND (ZZSXDM='' OR ZZSXDM IS NULL) AND  ifnull(TBXHDM,'') NOT IN ('LQYD')";
             DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(_dbpath, sql, "");
 
             if (dt != null && dt.Rows.Count > 0)

@@ -12,7 +12,8 @@ namespace Elrozo.RuleCheck.Tests
     public class ManualReviewTests
     {
         // One task T1 with six parcels: P1 DDTCBZ 1301 (and DLBM 9903), P2 DLBM 9903, P3 DLBM 0404,
-        // P4 farmland with a 0103->0101 change of 40 % (and CZC 201->203), P5 with CZCTBBH, P6 of TBLX BCGD.
+        // P4 farmland with a 0103->0101 change of 40 % (and CZC 201->203), P5 with CZCTBBH, P6 of TBLX BCGD;
+        // P5 and P6 are gardens with neither recovery attribute nor TBXHDM. P7 (task T3) is BCGD farmland.
         private static string BuildPackage()
         {
             string dir = Path.Combine(Path.GetTempPath(), "manual_" + Guid.NewGuid().ToString("N"));
@@ -35,7 +36,8 @@ namespace Elrozo.RuleCheck.Tests
                         "('P4','T1','0101',NULL,'',NULL,1000.0,NULL,NULL)," +
                         "('P5','T1','0201',NULL,NULL,NULL,1000.0,NULL,'C5')," +
                         "('P6','T1','0201',NULL,NULL,NULL,1000.0,'BCGD',NULL)," +
-                        "('X1','T2','9903',NULL,NULL,NULL,1000.0,NULL,NULL);" +
+                        "('X1','T2','9903',NULL,NULL,NULL,1000.0,NULL,NULL)," +
+                        "('P7','T3','0101',NULL,NULL,NULL,1000.0,'BCGD',NULL);" +
                         "INSERT INTO DTBDLTBGXGC VALUES('P4','0103','0101',400.0,'201','203');";
                     cmd.ExecuteNonQuery();
                 }
@@ -44,7 +46,7 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Theory]
-        [InlineData(null, "P1:DDTC301 P2:MS001 P3:HCD001 P4:GD301 P5:QT303 P6:QT303")]
+        [InlineData(null, "P1:DDTC301 P2:MS001 P3:HCD001 P4:GD301 P5:SX301 P6:SX301")]
         [InlineData("MS001,QT303", "P1:MS001 P2:MS001 P3:QT303 P4:QT303 P5:QT303 P6:QT303")]
         public void StartCheck_manual_review_gives_each_parcel_of_the_task_its_first_hit(string rules, string expected)
         {
@@ -58,15 +60,15 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Theory]
-        [InlineData(null, "P1:DDTC301/ P2:MS001/ P3:HCD001/ P4:GD301/CZC302 P5:QT303/CZ001 P6:BCGD003/")]
+        [InlineData(null, "P1:DDTC301/ P2:MS001/ P3:HCD001/ P4:GD301/CZC302 P5:SX301/CZ001 P6:BCGD003/ P7:BCGD002/")]
         // The run follows the rule list's order, not the filter's; a filter without QT303 can leave a parcel with null.
-        [InlineData("QT303,MS001,CZC302", "P1:MS001/ P2:MS001/ P3:QT303/ P4:QT303/CZC302 P5:QT303/ P6:QT303/")]
-        [InlineData("HCD001,NOSUCH", "P1:/ P2:/ P3:HCD001/ P4:/ P5:/ P6:/")]
+        [InlineData("QT303,MS001,CZC302", "P1:MS001/ P2:MS001/ P3:QT303/ P4:QT303/CZC302 P5:QT303/ P6:QT303/ P7:QT303/")]
+        [InlineData("HCD001,NOSUCH", "P1:/ P2:/ P3:HCD001/ P4:/ P5:/ P6:/ P7:/")]
         public void WLHRGChecker_returns_first_hit_code_per_parcel(string rules, string expected)
         {
             string db = BuildPackage();
             var excute = rules?.Split(',').ToList();
-            var got = new[] { "P1", "P2", "P3", "P4", "P5", "P6" }.Select(bsm =>
+            var got = new[] { "P1", "P2", "P3", "P4", "P5", "P6", "P7" }.Select(bsm =>
             {
                 var checker = new WLHRGChecker(bsm, db, excute);
                 return bsm + ":" + checker.CheckDL() + "/" + checker.CheckCZC();
