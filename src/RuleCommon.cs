@@ -5,6 +5,7 @@ using Elrozo.RuleCheck.CheckHelper;
 using System;
 using System.Data.OleDb;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Elrozo.RuleCheck
 {
@@ -20,8 +21,7 @@ namespace Elrozo.RuleCheck
             try
             {
                 // The name is upper-cased here, so every Contains test that follows must use
-                // upper-case text. The mixed-case GCS_China tests below are compared against this
-                // upper-cased name.
+                // upper-case text.
                 string spatialReferenceName = geo.SpatialReference.Name.ToString().ToUpper();
                 ICoordinate coordinate = CoordinateFactory.CreateCoordinate();
                 if (spatialReferenceName.Contains("XIAN_1980") || spatialReferenceName.Contains("XIAN1980"))
@@ -42,8 +42,8 @@ namespace Elrozo.RuleCheck
                 }
                 else if (geo.SpatialReference is IGeographicCoordinateSystem &&
                         (spatialReferenceName.Equals("GCS_China_Geodetic_Coordinate_System_2000", StringComparison.CurrentCultureIgnoreCase)
-                        || spatialReferenceName.Contains("GCS_China") ||
-                         spatialReferenceName.Contains("Geodetic_Coordinate_System_2000")))
+                        || spatialReferenceName.Contains("GCS_CHINA") ||
+                         spatialReferenceName.Contains("GEODETIC_COORDINATE_SYSTEM_2000")))
                 {
                     coordinate = CoordinateFactory.CreateCoordinate(Spheroid.CGCS2000_Geographic);
                 }
@@ -83,18 +83,28 @@ namespace Elrozo.RuleCheck
                 WhereClause = whereClause
             };
             IFeatureCursor featureCursor = featureClass.Search(spatialFilter, true);
-            IFeature feature = featureCursor.NextFeature();
-            double intersectArea = 0;
-            while (feature != null)
+            try
             {
-                IGeometry intersectGeometry = CommonHelper.InterSect(geo, feature.ShapeCopy);
-                if (intersectGeometry != null)
+                IFeature feature = featureCursor.NextFeature();
+                double intersectArea = 0;
+                while (feature != null)
                 {
-                    intersectArea += GetArea(intersectGeometry);
+                    IGeometry intersectGeometry = CommonHelper.InterSect(geo, feature.ShapeCopy);
+                    if (intersectGeometry != null)
+                    {
+                        // -1 from GetArea means no ellipsoid, so no area can be summed either.
+                        double area = GetArea(intersectGeometry);
+                        if (area < 0) return -1;
+                        intersectArea += area;
+                    }
+                    feature = featureCursor.NextFeature();
                 }
-                feature = featureCursor.NextFeature();
+                return intersectArea;
             }
-            return intersectArea;
+            finally
+            {
+                Marshal.ReleaseComObject(featureCursor);
+            }
         }
 
         /// <summary>

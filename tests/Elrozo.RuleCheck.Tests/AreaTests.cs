@@ -25,10 +25,12 @@ namespace Elrozo.RuleCheck.Tests
             return polygon;
         }
 
-        private sealed class UnnamedEllipsoidReference : ISpatialReference
+        /// <summary>A geographic reference known only by its name (as a .prj file may name one).</summary>
+        private sealed class NamedGeographicReference : IGeographicCoordinateSystem
         {
+            public NamedGeographicReference(string name) { Name = name; }
             public int FactoryCode => 0;
-            public string Name => "Unknown";
+            public string Name { get; }
             public void SetDomain(double xMin, double xMax, double yMin, double yMax) { }
         }
 
@@ -43,7 +45,12 @@ namespace Elrozo.RuleCheck.Tests
             Assert.InRange(square.Envelope.XMin, 116.99, 117.01);
             Assert.Equal(inMetres, RuleCommon.GetArea(square), 1);
 
-            Assert.Equal(-1, RuleCommon.GetArea(Rect(new UnnamedEllipsoidReference(), 0, 0, 100, 100)));
+            Assert.Equal(-1, RuleCommon.GetArea(Rect(new NamedGeographicReference("Unknown"), 0, 0, 100, 100)));
+
+            // A China geodetic name other than the full CGCS2000 one is still the CGCS2000 ellipsoid.
+            double china = RuleCommon.GetArea(Rect(new NamedGeographicReference("GCS_China_2000"), 117, 30, 0.001, 0.001));
+            Assert.True(china > 0);
+            Assert.Equal(RuleCommon.GetArea(Rect(Srf.CreateGeographicCoordinateSystem(4490), 117, 30, 0.001, 0.001)), china);
         }
 
         [Fact]
@@ -80,6 +87,11 @@ namespace Elrozo.RuleCheck.Tests
                 }
                 Assert.InRange(RuleCommon.GetIntersectArea(ParcelInDegrees(), featureClass, "DLBM = '0101'", 4490), 4995, 5005);
                 Assert.InRange(RuleCommon.GetIntersectArea(ParcelInDegrees(), featureClass, "", 4490), 9990, 10010);
+
+                // A layer whose reference names no known ellipsoid gives -1 (no area), however many features meet the parcel.
+                var unknown = new NamedGeographicReference("Unknown");
+                ((IGeoDatasetSchemaEdit)featureClass).AlterSpatialReference(unknown);
+                Assert.Equal(-1, RuleCommon.GetIntersectArea(Rect(unknown, CentralX + 50, NorthY, 100, 100), featureClass, "", 0));
             }
             finally
             {
