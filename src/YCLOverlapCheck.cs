@@ -39,12 +39,11 @@ namespace Elrozo.RuleCheck
                 {
                     foreach (DataRow drr in dataTable.Rows)
                     {
-                        // The "as" cast yields null when the column is not stored as text, and
-                        // that row then carries a null ErrorId.
-                        string tbbsm = drr["TBBSM"] as string;
+                        // A TBBSM stored as a number gives its text, and a NULL one gives an
+                        // empty ErrorId.
+                        string tbbsm = drr["TBBSM"].ToString();
                         // The duplicate lookup covers every entry already in the list, so each
-                        // TBBSM is recorded at most once by this check. A row with a null TBBSM
-                        // makes Equals throw on the next row.
+                        // TBBSM is recorded at most once by this check.
                         if (ret.FirstOrDefault(x => x.ErrorId.Equals(tbbsm)) != null)
                         {
                             continue;

@@ -23,5 +23,19 @@ namespace Elrozo.RuleCheck.Tests
             Assert.DoesNotContain(found, r => r.ErrorId == "P4" || r.ErrorId == "P3");
             Assert.Equal(2, found.Count);
         }
+
+        [Fact]
+        public void StartYCLCheck_reports_each_task_with_empty_codes_when_TBBSM_is_stored_as_a_number()
+        {
+            string db = Path.Combine(TestPackage.NewFolder(), "package.db");
+            TestPackage.AddTable(db, "wyrw", new[] { "TBBSM INTEGER", "XZQDM", "XZDM", "CJDM", "egeometry" },
+                new object[] { 101, "", "360102001", "360102001001", TestPackage.Rectangle(117.00, 30.00, 117.01, 30.01) },
+                new object[] { 102, "360102", "", "360102001001", TestPackage.Rectangle(117.10, 30.00, 117.11, 30.01) });
+
+            var found = RuleCheckOpertion.StartYCLCheck(db);
+
+            Assert.Equal(new[] { "101", "102" }, found.Where(r => r.RuleCode == "YCLSX").Select(r => r.ErrorId));
+            Assert.Equal(2, found.Count);
+        }
     }
 }
