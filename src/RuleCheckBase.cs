@@ -56,13 +56,22 @@ namespace Elrozo.RuleCheck
             this.SourcePath = sourePath;
             Workspace = workSpace as IFeatureWorkspace;
             this.OpenConnection(sourePath);
-            System.Data.DataTable wjMetaDataTable = this.mdbHelper.ExecuteDataTable("select * from WJMetadata");
-            if (wjMetaDataTable != null && wjMetaDataTable.Rows.Count > 0)
+            try
             {
-                Wkid = Convert.ToInt32(wjMetaDataTable.Rows[0]["WKID"]);
+                System.Data.DataTable wjMetaDataTable = this.mdbHelper.ExecuteDataTable("select * from WJMetadata");
+                if (wjMetaDataTable != null && wjMetaDataTable.Rows.Count > 0)
+                {
+                    Wkid = Convert.ToInt32(wjMetaDataTable.Rows[0]["WKID"]);
+                }
+                // Must follow OpenConnection, because it reads the bgfw table through mdbHelper.
+                this.ConvertBGFW();
             }
-            // Must follow OpenConnection, because it reads the bgfw table through mdbHelper.
-            this.ConvertBGFW();
+            catch
+            {
+                // Check, whose finally closes the connection, does not run after a failure here.
+                this.DisposeConnect();
+                throw;
+            }
             return Check(ruleNames);
         }
 

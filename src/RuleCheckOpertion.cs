@@ -38,17 +38,25 @@ namespace Elrozo.RuleCheck
             // Must run before any checker uses DLParams.
             DLParams.Init();
 
-            foreach (RuleType rt in ruleTypes)
+            try
             {
-                foreach (DataRow drDB in dtDb.Rows)
+                foreach (RuleType rt in ruleTypes)
                 {
-                    List<RuleEntity> rgErrors = StartCheck(drDB[0] + string.Empty, tempMdbPath, workspace, rt, excuteRules);
-
-                    if (rgErrors != null && rgErrors.Count > 0)
+                    foreach (DataRow drDB in dtDb.Rows)
                     {
-                        allErrors.AddRange(rgErrors);
+                        List<RuleEntity> rgErrors = StartCheck(drDB[0] + string.Empty, tempMdbPath, workspace, rt, excuteRules);
+
+                        if (rgErrors != null && rgErrors.Count > 0)
+                        {
+                            allErrors.AddRange(rgErrors);
+                        }
                     }
                 }
+            }
+            finally
+            {
+                // The decrypted copy is not left on disk.
+                File.Delete(tempMdbPath);
             }
             return allErrors;
         }
