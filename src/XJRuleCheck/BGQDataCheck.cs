@@ -173,17 +173,19 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         LogicCheck("地类编码/地类名称不允许为空！", "地类编码/名称错误！", badwje + "0001", dltbBGEntity.OBJECTID);
                         return;
                     }
-                    // This check only runs inside the block above, so an unrelated ruleName skips
-                    // both the empty test and the dictionary test. The later rules still run.
-                    if (ruleName == "地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！" || string.IsNullOrEmpty(ruleName))
+                }
+                // Each of the two tests runs when its own rule or no rule is named.
+                if (ruleName == "地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！" || string.IsNullOrEmpty(ruleName))
+                {
+                    if (DicFirstOrDefault(DLBMdataDic, dltbBGEntity.DLBM, dltbBGEntity.DLMC))
                     {
-                        if (DicFirstOrDefault(DLBMdataDic, dltbBGEntity.DLBM, dltbBGEntity.DLMC))
-                        {
-                            LogicCheck("地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！", "地类编码/名称错误！", badwje + "0001", dltbBGEntity.OBJECTID);
-                            return;
-                        }
+                        LogicCheck("地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！", "地类编码/名称错误！", badwje + "0001", dltbBGEntity.OBJECTID);
+                        return;
                     }
                 }
+                // An empty DLBM ends the feature's checks whichever rule is named, as the later
+                // rules read its first two characters.
+                if (string.IsNullOrWhiteSpace(dltbBGEntity.DLBM)) return;
                 TBXHDM(dltbBGEntity, badwje + "0004", "图斑细化标注错误");
                 ZZSXDM(dltbBGEntity, badwje + "0005", "种植属性标注错误!");
                 CZCSXM(dltbBGEntity, badwje + "0007", "城镇村属性码赋值错误！");
@@ -242,15 +244,16 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         LogicCheck("地类编码/地类名称不允许为空！", "地类编码/名称错误！", badwje + "0001", dltbBGEntity.OBJECTID);
                         return;
                     }
-                    if (ruleName == "地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！" || string.IsNullOrEmpty(ruleName))
+                }
+                if (ruleName == "地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！" || string.IsNullOrEmpty(ruleName))
+                {
+                    if (DicFirstOrDefault(DLBMdataDic, dltbBGEntity.DLBM, dltbBGEntity.DLMC))
                     {
-                        if (DicFirstOrDefault(DLBMdataDic, dltbBGEntity.DLBM, dltbBGEntity.DLMC))
-                        {
-                            LogicCheck("地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！", "地类编码/名称错误！", badwje + "0001", dltbBGEntity.OBJECTID);
-                            return;
-                        }
+                        LogicCheck("地类图斑变更层DLBM和DLMC在第三次全国土地调查工作分类表（最末级分类）中有对应项且匹配！", "地类编码/名称错误！", badwje + "0001", dltbBGEntity.OBJECTID);
+                        return;
                     }
                 }
+                if (string.IsNullOrWhiteSpace(dltbBGEntity.DLBM)) return;
                 TBXHDM(dltbBGEntity, badwje + "0004", "图斑细化标注错误");
                 ZZSXDM(dltbBGEntity, badwje + "0005", "种植属性标注错误!");
                 CZCSXM(dltbBGEntity, badwje + "0007", "城镇村属性码赋值错误！");
@@ -372,7 +375,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                     }
                 }
             }
-            else if (dltbBGEntity.TBXHDM == "LQYD")
+            // Runs after whichever branch above was taken, as a filled ZZSXDM is what it reports;
+            // a finding already recorded for the feature under this Synopsis is not repeated.
+            if (dltbBGEntity.TBXHDM == "LQYD")
             {
                 dlbmlist = new List<string>() { "0201", "0202", "0203", "0204" };
                 if (dlbmlist.Contains(dltbBGEntity.DLBM))
@@ -623,7 +628,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             {
                 LogicCheck("当“单独图层代码”为1305时，若地类编码不为1003，认定为错误图斑！", Synopsis, code, dltbBGEntity.OBJECTID);
             }
-            if (dltbBGEntity.DLBM == "1003" && !("1303,1304,1305".Contains(dltbBGEntity.DDTCBZ)))
+            if (dltbBGEntity.DLBM == "1003" && !new List<string>() { "1303", "1304", "1305" }.Contains(dltbBGEntity.DDTCBZ))
             {
                 LogicCheck("地类编码为1003（不含A），单独图层代码不为1303或1304或1305的，认定为错误图斑！", Synopsis, code, dltbBGEntity.OBJECTID);
             }
@@ -877,7 +882,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         {
             if (istrue)
             {
-                if (!dataCheckResults.Any(x => x.Synopsis == Synopsis))
+                if (!dataCheckResults.Any(x => x.Synopsis == Synopsis && x.ObjectID == ObjectID))
                     dataCheckResults.Add(new CheckResult() { ErrorDesc = ErrorDesc, Synopsis = Synopsis, ErrorCode = ErrorCode, ErrorLayer = IDataCheckName, ObjectID = ObjectID, ErrorType = EnumErrorType.错误, ErrorCategory = "Attribute" });
             }
         }
