@@ -47,6 +47,8 @@ namespace Elrozo.RuleCheck.CheckHelper
             DBPath = tempDBPath;
 
             DataTable ddTable = ExecuteDataTable("SELECT WKID,Encrypted,pwd FROM ysj", null);
+            if (ddTable == null || !(ddTable.Rows.Count > 0))
+                throw new Exception("db包元数据（YSJ）表为空，无法判断是否加密包！");
             string isEncrypted = ddTable.Rows[0][1].ToString();
             if (isEncrypted == "1")
             {
@@ -104,7 +106,9 @@ namespace Elrozo.RuleCheck.CheckHelper
                 if (string.IsNullOrWhiteSpace(saveMDBPath))
                 {
                     saveMDBPath = Path.Combine(tempFolder, Guid.NewGuid().ToString().Replace("-", "") + ".mdb");
-                    CreateLocalWorkspace(saveMDBPath);
+                    IWorkspace createdWorkspace = CreateLocalWorkspace(saveMDBPath);
+                    if (createdWorkspace != null)
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(createdWorkspace);
                 }
 
                 DataTable tablenameTable = ExecuteDataTable("SELECT name FROM sqlite_master WHERE type = 'table' and name<>'sqlite_sequence' ORDER BY name;");
@@ -354,7 +358,9 @@ namespace Elrozo.RuleCheck.CheckHelper
             IWorkspace workspace = null;
             try
             {
-                CreateLocalWorkspace(saveMDBPath);
+                IWorkspace createdWorkspace = CreateLocalWorkspace(saveMDBPath);
+                if (createdWorkspace != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(createdWorkspace);
 
                 workspaceFactory = new ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass();
                 workspace = workspaceFactory.OpenFromFile(saveMDBPath, 0); //Access更新后无法写入数据，只能字段重新打开空间位置workspace
@@ -605,6 +611,9 @@ namespace Elrozo.RuleCheck.CheckHelper
 
                 foreach (DataRow rw in dataTable.Rows)
                 {
+                    //行缓冲重复使用，先清空上一行的图形
+                    if (shapeIndex > -1)
+                        rowBuffer.set_Value(shapeIndex, DBNull.Value);
                     foreach (DataColumn col in dataTable.Columns)
                     {
                         int fielpostion = table.FindField(col.ColumnName);

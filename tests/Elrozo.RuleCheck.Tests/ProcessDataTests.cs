@@ -55,6 +55,11 @@ namespace Elrozo.RuleCheck.Tests
             Assert.Equal((400.0, 1.0, 25.0, 90.0, 5), (Math.Round((double)V(p1, "ZC_EXTRA"), 3), Math.Round((double)V(p1, "CKB_Extra"), 6),
                 Math.Round((double)V(p1, "MJZCB_Extra"), 2), Math.Round((double)V(p1, "MinAngle_Extra"), 6), (int)V(p1, "PointCount")));
             Assert.Equal(90, GenerateAttributeHelper.GetMinAngle(p1.ShapeCopy), 6);
+
+            // P2 has no geometry and follows P1, which has one: P2 is written without a shape.
+            var empty = Open(new DBToMDBHelper().DBToSingleMdb(Package().Sql("UPDATE DTBDLTBGX SET EGEOMETRY = '' WHERE BSM = 'P2'").Db)).OpenFeatureClass("DTBDLTBGX");
+            var p2 = All(empty).Single(f => (string)V(f, "BSM") == "P2");
+            Assert.True(p2.Shape == null || p2.Shape.IsEmpty);
         }
 
         [Fact]
