@@ -123,10 +123,15 @@ namespace Elrozo.RuleCheck.CheckHelper
                 }
                 if (m_Workspace != null && featureDataset != null)
                 {
-                    // The topology is deleted again whether the check succeeded or failed, so it
-                    // never stays in the dataset after the call. The errors have already been
-                    // copied into RuleEntity objects.
-                    CheckTopologyExist(m_Workspace, featureDataset, "TopologyDataCheck");
+                    // The topology is deleted again whether the check succeeded or failed. The errors
+                    // have already been copied into RuleEntity objects. A failed delete is not raised
+                    // here, so it neither hides the check's result nor skips the releases below; the
+                    // next check deletes a topology left behind before it creates its own.
+                    try
+                    {
+                        CheckTopologyExist(m_Workspace, featureDataset, "TopologyDataCheck");
+                    }
+                    catch { }
                 }
                 if (pSchemaLock != null)
                 {
@@ -260,6 +265,7 @@ namespace Elrozo.RuleCheck.CheckHelper
             // A null dataset gives null, which the caller turns into a "create failed" error.
             if (pFtDs == null) return null;
             ISchemaLock pSchemaLock = pFtDs as ISchemaLock;
+            ITopology pTopology = null;
             try
             {
                 pSchemaLock.ChangeSchemaLock(esriSchemaLock.esriExclusiveSchemaLock);
@@ -267,7 +273,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                 // A tolerance of 0 means the dataset's default cluster tolerance. -1 sets no limit
                 // on generated errors, and the empty string means the default configuration
                 // keyword.
-                ITopology pTopology = pTopologyContainer.CreateTopology(pTopologyName, clusterTolerance == 0 ? pTopologyContainer.DefaultClusterTolerance : clusterTolerance, -1, "");
+                pTopology = pTopologyContainer.CreateTopology(pTopologyName, clusterTolerance == 0 ? pTopologyContainer.DefaultClusterTolerance : clusterTolerance, -1, "");
                 return pTopology;
             }
             catch (Exception ex)
@@ -276,9 +282,11 @@ namespace Elrozo.RuleCheck.CheckHelper
             }
             finally
             {
-                // This runs on success and on failure, so the dataset is left with a shared lock
-                // when this method returns.
-                pSchemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
+                // Only a failed create goes back to a shared lock. On success the exclusive lock
+                // stays, because the caller adds classes and rules and deletes the topology under
+                // it, and goes back to shared itself.
+                if (pTopology == null)
+                    pSchemaLock.ChangeSchemaLock(esriSchemaLock.esriSharedSchemaLock);
             }
         }
 
@@ -407,13 +415,17 @@ namespace Elrozo.RuleCheck.CheckHelper
                             // PolygonNoDuplicate 规则,pIErrorFeature.OriginOID小于0
                             if (pTopoErrFeat == null || (pTopoErrFeat as IFeature).ShapeCopy.IsEmpty)
                             {
+                                Marshal.ReleaseComObject(pTopoErrFeat);
                                 continue;
                             }
                             else
                             {
                                 var map = (pTopoErrFeat as IFeature).ShapeCopy as IGeometryCollection;
                                 if (null == map)
+                                {
+                                    Marshal.ReleaseComObject(pTopoErrFeat);
                                     continue;
+                                }
                             }
                         }
 
@@ -422,6 +434,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                         System.GC.Collect();
                         Marshal.ReleaseComObject(pTopoErrFeat);
                     }
+                    Marshal.ReleaseComObject(pEnumTopoErrFeat);
                 }
                 return lstRuleEntity;
             }
@@ -470,6 +483,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                 IFeatureWorkspace pAccessFWorkSpace; // Explicit Cast
                 pAccessFWorkSpace = pWorkspace as IFeatureWorkspace;
 
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(pWorkspace);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(pWorkspaceFactory);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(pWorkspaceName);
             }

@@ -5,7 +5,8 @@
 // the topology object while the workspace lives. Validation tests esriTRTAreaNoOverlap with NetTopologySuite: one
 // error feature per pair of features of the origin class whose interiors overlap (origin = lower OID, destination =
 // the other, shape = the overlap), overlaps thinner than the cluster tolerance left out. Other rule types are held
-// and validate without errors.
+// and validate without errors. Adding classes or rules and deleting the topology need the exclusive schema lock on the
+// feature dataset, as in ArcObjects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,8 +40,10 @@ namespace ESRI.ArcGIS.Geodatabase
             return topology;
         }
 
-        /// <summary>Schema locks: the stand-in's connections hold no locks between calls, so there is nothing to change.</summary>
-        public void ChangeSchemaLock(esriSchemaLock schemaLock) { }
+        /// <summary>Schema locks: only whether this process holds the exclusive lock is kept (the topology's schema changes need it).</summary>
+        public void ChangeSchemaLock(esriSchemaLock schemaLock) { Exclusive = schemaLock == esriSchemaLock.esriExclusiveSchemaLock; }
+
+        internal bool Exclusive;
     }
 
     internal sealed class GdbTopology : ITopology, ITopologyRuleContainer, IErrorFeatureContainer, IGeoDataset, IDataset
@@ -70,11 +73,18 @@ namespace ESRI.ArcGIS.Geodatabase
             }
         }
 
+        private void NeedExclusiveLock()
+        {
+            if (!((GdbFeatureDataset)FeatureDataset).Exclusive)
+                throw Gdb.Error("The topology '" + Name + "' cannot be changed without an exclusive schema lock on the feature dataset '" + datasetName + "'.");
+        }
+
         private void Dirty(IEnvelope area) { if (!area.IsEmpty) dirty = dirty.Union(NtsBridge.ToNts(area)); }
 
         /// <summary>Adds a feature class of the topology's dataset; its extent becomes dirty.</summary>
         public void AddClass(IClass classToAdd, double weight, int xyRank, int zRank, bool eventNotificationOnValidate)
         {
+            NeedExclusiveLock();
             var fc = classToAdd as GdbFeatureClass;
             if (fc == null || !datasetName.Equals(fc.FeatureDataset?.Name, StringComparison.OrdinalIgnoreCase))
                 throw Gdb.Error("Only feature classes of the feature dataset '" + datasetName + "' can join its topology.");
@@ -90,6 +100,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public void AddRule(IRule rule)
         {
+            NeedExclusiveLock();
             if (!get_CanAddRule(rule)) throw Gdb.Error("The rule cannot be added to the topology '" + Name + "'.");
             rules.Add((ITopologyRule)rule);
             Dirty(Extent);
@@ -157,7 +168,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public IEnumDataset Subsets => new DatasetEnum(classes);
         public IName FullName => new DatasetName(ws, ws.Item(Name));
         public bool CanDelete() => true;
-        public void Delete() => ws.DeleteItem(Name);
+        public void Delete() { NeedExclusiveLock(); ws.DeleteItem(Name); }
         public bool CanRename() => false;
         public void Rename(string name) => throw Gdb.Error("A topology cannot be renamed.");
         #endregion
