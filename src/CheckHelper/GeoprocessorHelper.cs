@@ -97,11 +97,15 @@ namespace Elrozo.RuleCheck.CheckHelper
             List<string> re = new List<string>();
             try
             {
-                // Copies the vertices into a new polygon so the simplicity test always runs with
-                // polygon rules, whatever the input geometry type.
+                // Copies the input into a new polygon so the simplicity test always runs with
+                // polygon rules, whatever the input geometry type. A polygon keeps its rings (parts
+                // and holes); the vertices of any other geometry form one ring.
                 IPointCollection pTempGeometry = new PolygonClass();
                 IPointCollection pPointCollection = pGeometry as IPointCollection;
-                pTempGeometry.AddPointCollection(pPointCollection);
+                if (pGeometry is IPolygon)
+                    (pTempGeometry as IGeometryCollection).AddGeometryCollection(pGeometry as IGeometryCollection);
+                else
+                    pTempGeometry.AddPointCollection(pPointCollection);
 
                 ITopologicalOperator3 pTopologicalOperator3 = pTempGeometry as ITopologicalOperator3;
                 // This starting value is always overwritten by the out parameter below.
@@ -269,9 +273,9 @@ namespace Elrozo.RuleCheck.CheckHelper
 
                         while (pFCname != null)
                         {
-                            // Case-sensitive substring match. Only the first matching dataset is
-                            // deleted, because the method returns straight after.
-                            if (pFCname.Name.IndexOf(name) >= 0)
+                            // Case-sensitive match of the whole name. Only the first matching dataset
+                            // is deleted, because the method returns straight after.
+                            if (pFCname.Name.Equals(name))
                             {
                                 DeleteByName(pFeaWorkspace, pFCname);//删除图层
                                 return;
@@ -282,7 +286,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                     }
                     else
                     {
-                        if (pTempDataname.Name.IndexOf(name) >= 0)
+                        if (pTempDataname.Name.Equals(name))
                         {
                             DeleteByName(pFeaWorkspace, pTempDataname);//删除图层
                             return;
@@ -616,6 +620,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                 config.join_attributes = join_attributes;
                 //输入图层类型
                 config.output_type = output_type;
+                config.cluster_tolerance = cluster_tolerance;
                 //执行
                 try
                 {

@@ -144,6 +144,19 @@ namespace Elrozo.RuleCheck.Tests
             Assert.True(GeoprocessorHelper.CheckGeometry(Path.Combine(dir, "bad.mdb", "BAD"), "check", mdb));
             Assert.Equal("self intersections", V(Open(mdb).OpenTable("check").Search(null, false).NextRow(), "PROBLEM"));
             Assert.Contains("CalculateField", Assert.ThrowsAny<Exception>(() => GeoprocessorHelper.CalculateField(new CalculateField())).Message);
+
+            // A parcel with a hole and a second part is simple; the bow tie is not.
+            var framed = GeometryConvertHelper.ConverJsonToIGeoemtry("{\"rings\":[[[0,0],[0,30],[30,30],[30,0],[0,0]],[[10,10],[20,10],[20,20],[10,20],[10,10]],[[40,0],[40,10],[50,10],[50,0],[40,0]]]}",
+                esriGeometryType.esriGeometryPolygon, 4527, false);
+            Assert.Empty(GeoprocessorHelper.CheckGeometry(framed));
+            Assert.Equal(new[] { "图形存在自相交" }, GeoprocessorHelper.CheckGeometry(bowtie));
+
+            // DLTB is listed before DL and holds its name: only DL goes.
+            IFeatureClass copy = null;
+            GeoprocessorHelper.FeatureClassToFeatureClass(mdb + "/DLTB", mdb, "DL", ref copy, false);
+            GeoprocessorHelper.DeleteFeatureDataset((IWorkspace)Open(mdb), "DL");
+            var names = (IWorkspace2)Open(mdb);
+            Assert.Equal((true, false), (names.get_NameExists(esriDatasetType.esriDTFeatureClass, "DLTB"), names.get_NameExists(esriDatasetType.esriDTFeatureClass, "DL")));
         }
     }
 }
