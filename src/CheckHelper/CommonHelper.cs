@@ -209,8 +209,9 @@ namespace Elrozo.RuleCheck.CheckHelper
             }
             // Cosine of the corner angle taken from the dot product. For example, vectors (1,0)
             // and (0,1) give 0 / (1*1) = 0, and Acos gives 90 degrees. The result ranges from 0 to
-            // 180 and never tells the inside of a corner from the outside.
-            double angle = c / (asc * bsc);
+            // 180 and never tells the inside of a corner from the outside. Rounding can push the
+            // cosine just past ±1, where Acos gives NaN, so it is clamped.
+            double angle = Math.Max(-1, Math.Min(1, c / (asc * bsc)));
             double angle_hd = Math.Acos(angle);
             double angle_jd = (angle_hd * 180) / Math.PI;
 
@@ -363,8 +364,8 @@ namespace Elrozo.RuleCheck.CheckHelper
         /// <summary>
         /// Splits a polygon into its connected parts; listGeometry holds one polygon per exterior
         /// ring. Returns true only when there is more than one exterior ring. Input that is not a
-        /// collection yields false and an empty list, and a single-part input yields false with the
-        /// input itself as the only item.
+        /// collection, or a multi-part input that is not a polygon, yields false and an empty list,
+        /// and a single-part input yields false with the input itself as the only item.
         /// </summary>
         public static bool IsMuiltPart(IGeometry pGeometry, out List<IGeometry> listGeometry)
         {
@@ -382,7 +383,7 @@ namespace Elrozo.RuleCheck.CheckHelper
             else
             {
                 IPolygon polygon = pGeometry as IPolygon;
-                int polygonCount = polygon.ExteriorRingCount;
+                int polygonCount = polygon?.ExteriorRingCount ?? 0;
                 if (polygonCount >= 1)
                 {
                     IGeometryBag pGeometryBagMulitPart = (pGeometry as IPolygon4).ConnectedComponentBag;

@@ -269,7 +269,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                                 v3 = vt_str[i + 1].ToString().Split(' ');
                             }
                             double curAngle = GenerateAttributeHelper.GetAngle(Convert.ToDouble(v2[0]), Convert.ToDouble(v2[1]), Convert.ToDouble(v1[0]), Convert.ToDouble(v1[1]), Convert.ToDouble(v3[0]), Convert.ToDouble(v3[1]));
-                            if (dMinAngle == -1)
+                            if (dMinAngle == -1 || double.IsNaN(dMinAngle))
                             { dMinAngle = curAngle; }
                             else if (dMinAngle > curAngle)
                             { dMinAngle = curAngle; }
@@ -328,7 +328,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                                 v3 = vt_str[1].ToString().Split(' ');
                             double curAngle1 = GenerateAttributeHelper.GetAngle(Convert.ToDouble(v1[0]), Convert.ToDouble(v1[1]), Convert.ToDouble(v2[0]), Convert.ToDouble(v2[1]), Convert.ToDouble(v3[0]), Convert.ToDouble(v3[1]));
                             sumAngle = sumAngle + curAngle1;
-                            if (dMinAngle == -1)
+                            if (dMinAngle == -1 || double.IsNaN(dMinAngle))
                             { dMinAngle = curAngle1; }
                             else if (dMinAngle > curAngle1)
                             { dMinAngle = curAngle1; }
@@ -348,7 +348,7 @@ namespace Elrozo.RuleCheck.CheckHelper
                             string[] v3 = vt_str[i + 2].ToString().Split(' ');
                             double curAngle = GenerateAttributeHelper.GetAngle(Convert.ToDouble(v1[0]), Convert.ToDouble(v1[1]), Convert.ToDouble(v2[0]), Convert.ToDouble(v2[1]), Convert.ToDouble(v3[0]), Convert.ToDouble(v3[1]));
                             sumAngle = sumAngle + curAngle;
-                            if (dMinAngle == -1)
+                            if (dMinAngle == -1 || double.IsNaN(dMinAngle))
                             { dMinAngle = curAngle; }
                             else
                             {
@@ -384,7 +384,8 @@ namespace Elrozo.RuleCheck.CheckHelper
             double Ndot = a1 * b1 + a2 * b2;
             double Al = Math.Sqrt(a1 * a1 + a2 * a2);
             double Bl = Math.Sqrt(b1 * b1 + b2 * b2);
-            // If either neighbour equals the centre, this is 0/0, which gives NaN.
+            // If either neighbour equals the centre, this is 0/0, which gives NaN; the callers
+            // replace a NaN minimum with the next angle measured.
             double cosV = Ndot / (Al * Bl);
             // Clamping stops rounding from pushing the value just past ±1, where Acos would return
             // NaN.

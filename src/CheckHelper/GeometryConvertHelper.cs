@@ -80,9 +80,7 @@ namespace Elrozo.RuleCheck.CheckHelper
             }
             catch (Exception ex)
             {
-                // Failures come back as the exception message in place of WKT text, so a caller
-                // cannot tell an error from a result by type alone.
-                return ex.Message;
+                throw new Exception($"WKB格式转WKT异常：{ex.Message}");
             }
         }
 
@@ -193,19 +191,17 @@ namespace Elrozo.RuleCheck.CheckHelper
                     }
                     ISpatialReference spatialReference = null;
                     // The flag decides which kind of system the wkid is read as; a code of the
-                    // wrong kind makes the factory call throw.
-                    if (isGeograhicCoordinateSystem)
+                    // wrong kind makes the factory call throw. A zero or negative wkid builds none.
+                    if (wkid > 0 && isGeograhicCoordinateSystem)
                     {
                         spatialReference = CreateGeographicCoordinateSystem(wkid);
                     }
-                    else
+                    else if (wkid > 0)
                     {
                         spatialReference = CreateProjectedCoordinateSystem(wkid);
                     }
 
-                    // The coordinate system is built before this check, so a zero or negative wkid
-                    // still reaches the factory call above; the check only decides whether the
-                    // result is assigned or projected to.
+                    // Only a positive wkid is assigned or projected to.
                     if (wkid > 0)
                     {
                         // With no reference on the parsed shape, the wkid is only attached and the
@@ -303,11 +299,11 @@ namespace Elrozo.RuleCheck.CheckHelper
                         throw new Exception("转换后图形为空！");
                     }
                     ISpatialReference spatialReference = null;
-                    if (isGeograhicCoordinateSystem)
+                    if (wkid > 0 && isGeograhicCoordinateSystem)
                     {
                         spatialReference = CreateGeographicCoordinateSystem(wkid);
                     }
-                    else
+                    else if (wkid > 0)
                     {
                         spatialReference = CreateProjectedCoordinateSystem(wkid);
                     }

@@ -53,11 +53,12 @@ namespace Elrozo.RuleCheck.CheckHelper
                             DataTable dt = new DataTable();
                             try
                             {
-                                // A fixed password is tried first; if the fill fails, the catch
-                                // retries with the password cleared, so both encrypted and plain
-                                // databases can be read. Any password passed in is overridden
-                                // here.
-                                connection.SetPassword("<sqlite-db-password>");
+                                // The caller's password, set above, is tried first; without one,
+                                // a fixed password is. If the fill fails, the catch retries with
+                                // the password cleared, so both encrypted and plain databases can
+                                // be read.
+                                if (string.IsNullOrWhiteSpace(password))
+                                    connection.SetPassword("<sqlite-db-password>");
                                 da.Fill(dt);
                             }
                             catch

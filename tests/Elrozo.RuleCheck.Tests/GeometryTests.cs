@@ -129,6 +129,7 @@ namespace Elrozo.RuleCheck.Tests
             Assert.Equal(((IArea)parcel).Area, ((IArea)fromWkt).Area, 12);
             Assert.Equal(5, ((IPointCollection)GeometryConvertHelper.ConvertWKBToIGeometry(GeometryConvertHelper.ConvertGeometryToWKB(parcel))).PointCount);
             Assert.Throws<Exception>(() => GeometryConvertHelper.ConvertWKTToWKB("POLYGON ((1 1"));
+            Assert.Throws<Exception>(() => GeometryConvertHelper.ConvertWKBToWKT(new byte[] { 1, 3, 0 }));
         }
 
         [Fact]
