@@ -55,6 +55,11 @@ namespace Elrozo.RuleCheck.Tests
             Assert.Equal((400.0, 1.0, 25.0, 90.0, 5), (Math.Round((double)V(p1, "ZC_EXTRA"), 3), Math.Round((double)V(p1, "CKB_Extra"), 6),
                 Math.Round((double)V(p1, "MJZCB_Extra"), 2), Math.Round((double)V(p1, "MinAngle_Extra"), 6), (int)V(p1, "PointCount")));
             Assert.Equal(90, GenerateAttributeHelper.GetMinAngle(p1.ShapeCopy), 6);
+
+            // P2 has no geometry and follows P1, which has one: P2 is written without a shape.
+            var empty = Open(new DBToMDBHelper().DBToSingleMdb(Package().Sql("UPDATE DTBDLTBGX SET EGEOMETRY = '' WHERE BSM = 'P2'").Db)).OpenFeatureClass("DTBDLTBGX");
+            var p2 = All(empty).Single(f => (string)V(f, "BSM") == "P2");
+            Assert.True(p2.Shape == null || p2.Shape.IsEmpty);
         }
 
         [Fact]
@@ -139,6 +144,19 @@ namespace Elrozo.RuleCheck.Tests
             Assert.True(GeoprocessorHelper.CheckGeometry(Path.Combine(dir, "bad.mdb", "BAD"), "check", mdb));
             Assert.Equal("self intersections", V(Open(mdb).OpenTable("check").Search(null, false).NextRow(), "PROBLEM"));
             Assert.Contains("CalculateField", Assert.ThrowsAny<Exception>(() => GeoprocessorHelper.CalculateField(new CalculateField())).Message);
+
+            // A parcel with a hole and a second part is simple; the bow tie is not.
+            var framed = GeometryConvertHelper.ConverJsonToIGeoemtry("{\"rings\":[[[0,0],[0,30],[30,30],[30,0],[0,0]],[[10,10],[20,10],[20,20],[10,20],[10,10]],[[40,0],[40,10],[50,10],[50,0],[40,0]]]}",
+                esriGeometryType.esriGeometryPolygon, 4527, false);
+            Assert.Empty(GeoprocessorHelper.CheckGeometry(framed));
+            Assert.Equal(new[] { "图形存在自相交" }, GeoprocessorHelper.CheckGeometry(bowtie));
+
+            // DLTB is listed before DL and holds its name: only DL goes.
+            IFeatureClass copy = null;
+            GeoprocessorHelper.FeatureClassToFeatureClass(mdb + "/DLTB", mdb, "DL", ref copy, false);
+            GeoprocessorHelper.DeleteFeatureDataset((IWorkspace)Open(mdb), "DL");
+            var names = (IWorkspace2)Open(mdb);
+            Assert.Equal((true, false), (names.get_NameExists(esriDatasetType.esriDTFeatureClass, "DLTB"), names.get_NameExists(esriDatasetType.esriDTFeatureClass, "DL")));
         }
     }
 }
