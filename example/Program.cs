@@ -64,7 +64,7 @@ foreach (var (bsm, x, y, photos) in parcels)
     total += area;
     string json = ToPackageJson(shape);
     Sql("INSERT INTO DTBDLTBGX (BSM, TBBSM, DLBM, DLMC, ZZSXDM, ZZSXMC, TBXHDM, GDLX, CZCSXM, DDTCBZ, DDTCMC, KCDLBM, LJLX, YDYHFL, CZCTBBH, BZ, TBYBH, SFGX, TBMJ, TBLX, SFJZ, egeometry) " +
-        "VALUES (@p0, @p1, '0101', '水田', 'LS', '种植粮食作物', '', 'TT', '', '', '', '', '', '', '', '', @p2, '整图斑变更', @p3, '', '是', @p4)",
+        "VALUES (@p0, @p1, '0101', '水田', 'LS', '种植粮食作物', '', 'TT', '', '一般地类', '一般地类', '', '', '', '', '', @p2, '整图斑变更', @p3, '', '是', @p4)",
         bsm, Task, photos ? "YB" + bsm : "", area, json);
     Sql("INSERT INTO DTBDLTBGXGC (TBBSM, BGHTBBSM, BGQDLBM, BGHDLBM, BGQZZSXDM, BGHZZSXDM, BGQTBXHDM, BGHTBXHDM, TBBGMJ, BGQTBDLMJ, egeometry) " +
         "VALUES (@p0, @p1, '0103', '0101', '', 'LS', '', '', @p2, @p2, @p3)", Task, bsm, area, json);

@@ -188,10 +188,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                 // Concatenating code and name with || and excluding '' skips rows where both
-                // fields are empty. If either field is NULL the concatenation is NULL and the row
-                // is skipped as well. For example, 'WG' with '' gives 'WG' and is checked; '' with
-                // '' is skipped.
-                string sql = $"SELECT BSM,ZZSXDM,ZZSXMC from DTBDLTBGX  where tbbsm='{EscapedTBBSM}'and ZZSXDM||ZZSXMC NOT IN('')";
+                // fields are empty; a NULL field counts as ''. For example, 'WG' with '' or NULL
+                // gives 'WG' and is checked; '' with '' is skipped.
+                string sql = $"SELECT BSM,ZZSXDM,ZZSXMC from DTBDLTBGX  where tbbsm='{EscapedTBBSM}'and ifnull(ZZSXDM,'')||ifnull(ZZSXMC,'') NOT IN('')";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -236,9 +235,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             List<RuleEntity> errorList = new List<RuleEntity>();
             try
             {
-                // Same pairing rule as BN002. Rows with both fields empty or either field NULL are
-                // never checked.
-                string sql = $"SELECT BSM,TBXHDM,TBXHMC from DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and TBXHDM||TBXHMC NOT IN ('')";
+                // Same pairing rule as BN002. Rows with both fields empty or NULL are never
+                // checked.
+                string sql = $"SELECT BSM,TBXHDM,TBXHMC from DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and ifnull(TBXHDM,'')||ifnull(TBXHMC,'') NOT IN ('')";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -285,10 +284,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             List<RuleEntity> errorList = new List<RuleEntity>();
             try
             {
-                // In SQL, GDLX<>'TT' is not true for a NULL GDLX, so only rows with an empty or
-                // other non-NULL value are reported. gd_dlbms is inserted as raw SQL and must
-                // already be a quoted, comma-separated list.
-                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and DLBM IN ({DLParams.gd_dlbms}) AND GDLX<>'TT' AND GDLX<>'PD'" ;
+                // A NULL GDLX is reported like an empty or other value. gd_dlbms is inserted as
+                // raw SQL and must already be a quoted, comma-separated list.
+                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and DLBM IN ({DLParams.gd_dlbms}) AND (GDLX IS NULL OR GDLX<>'TT' AND GDLX<>'PD')" ;
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -437,9 +435,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                
-                // Both <> comparisons are unknown for NULL, so only non-NULL values other than
-                // JKHF and GCHF are reported.
-                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and DLBM IN ('0201K','0202K','0203K','0204K','0301K','0302K','0307K','0403K','1104K') AND ZZSXDM<>'JKHF' AND ZZSXDM<>'GCHF' ";
+                // Any value other than JKHF and GCHF is reported, NULL included.
+                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and DLBM IN ('0201K','0202K','0203K','0204K','0301K','0302K','0307K','0403K','1104K') AND (ZZSXDM IS NULL OR ZZSXDM<>'JKHF' AND ZZSXDM<>'GCHF') ";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -630,8 +627,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                
-                // Unlike DL041, only '' is matched, so a NULL CZCSXM on 0601 is not reported.
-                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and DLBM='0601' AND CZCSXM='' ";
+                // Both '' and NULL CZCSXM on 0601 are reported.
+                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and DLBM='0601' AND ifnull(CZCSXM,'')='' ";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -961,8 +958,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                
-                // The accepted set is exactly the seven codes in this IN list.
-                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and  TBXHDM='LJTM' AND DLBM NOT IN ('0301K','0303','0304','0306','0307','0307K','0403K') ";
+                // The accepted set is exactly the nine codes in this IN list.
+                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}'and  TBXHDM='LJTM' AND DLBM NOT IN ('0404','0404A','0301K','0303','0304','0306','0307','0307K','0403K') ";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -1217,9 +1214,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                
-                // The condition and the accepted pairs are the same as BN004, so any pair reported
-                // there is reported here too, under code BN005.
-                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}' and DDTCBZ||DDTCMC NOT IN('','一般地类一般地类','1301临时用地','1302光伏板区','1303推土区','1304拆除未尽区','1305路面范围','1306荒草地特征图斑（基础库地类非建设用地、设施农用地）','1307荒草地特征图斑（基础库地类建设用地或设施农用地）','1308翻土特征图斑')";
+                // Reports the pairs that BN004 lets pass as empty: both fields '', or either NULL.
+                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}' and ifnull(DDTCBZ||DDTCMC,'')=''";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)
@@ -1326,9 +1322,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                
-                // A NULL DDTCBZ makes NOT IN unknown, so 1001 or 1003 with no layer code is not
-                // reported.
-                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}' and  DDTCBZ not in('1303','1304','1305') and DLBM in('1001','1003')";
+                // A NULL DDTCBZ counts as '', so 1001 or 1003 with no layer code is reported.
+                string sql = $"SELECT BSM FROM DTBDLTBGX WHERE tbbsm='{EscapedTBBSM}' and  ifnull(DDTCBZ,'') not in('1303','1304','1305') and DLBM in('1001','1003')";
                 DataTable dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || !(dt.Rows.Count > 0)) return null;
                 foreach (DataRow dr in dt.Rows)

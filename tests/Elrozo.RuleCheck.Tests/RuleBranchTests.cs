@@ -73,6 +73,34 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
+        public void Table_rules_read_NULL_as_empty_and_take_the_codes_their_messages_allow()
+        {
+            var p = new RulePackage();
+            p.Parcel("OK", Rect(0, 0, 40))
+             .Parcel("ZN", Rect(100, 0, 40), "0101", T, ("ZZSXDM", "WG"))                  // name NULL: BN002
+             .Parcel("ZB", Rect(200, 0, 40), "0201", T, ("ZZSXDM", null))                  // code and name NULL
+             .Parcel("XN", Rect(300, 0, 40), "0101", T, ("TBXHDM", "HDGD"))                // name NULL: BN003
+             .Parcel("GN", Rect(400, 0, 40), "0101", T, ("GDLX", null))                    // DL010
+             .Parcel("KN", Rect(500, 0, 40), "0201K", T, ("ZZSXDM", null))                 // DL023
+             .Parcel("KJ", Rect(600, 0, 40), "0201K", T, ("ZZSXDM", "JKHF"))
+             .Parcel("CN", Rect(700, 0, 40), "0601", T, ("CZCSXM", null))                  // DL042
+             .Parcel("C1", Rect(800, 0, 40), "0601", T, ("CZCSXM", "201"))
+             .Parcel("L04", Rect(900, 0, 40), "0404", T, ("TBXHDM", "LJTM"))               // 0404 and 0404A may be LJTM
+             .Parcel("L04A", Rect(1000, 0, 40), "0404A", T, ("TBXHDM", "LJTM"))
+             .Parcel("L01", Rect(1100, 0, 40), "0101", T, ("TBXHDM", "LJTM"))              // DL057
+             .Parcel("EE", Rect(1200, 0, 40), "0201", T, ("DDTCBZ", ""), ("DDTCMC", ""))   // BN005
+             .Parcel("NN", Rect(1300, 0, 40), "0201", T, ("DDTCBZ", null), ("DDTCMC", null)) // BN005
+             .Parcel("LS", Rect(1400, 0, 40), "0201", T, ("DDTCBZ", "1301"), ("DDTCMC", "临时用地"))
+             .Parcel("RN", Rect(1500, 0, 40), "1001", T, ("DDTCBZ", null), ("DDTCMC", null)) // DL083 and BN005
+             .Parcel("R5", Rect(1600, 0, 40), "1003", T, ("DDTCBZ", "1305"), ("DDTCMC", "路面范围"))
+             .Sql("UPDATE DTBDLTBGX SET ZZSXMC = NULL WHERE BSM IN ('ZN', 'ZB')").Sql("UPDATE DTBDLTBGX SET TBXHMC = NULL WHERE BSM = 'XN'");
+            Assert.Equal(new[] { "BN002:ZN", "BN003:XN", "BN005:EE", "BN005:NN", "BN005:RN", "DL010:GN", "DL023:KN", "DL042:CN",
+                    "DL057:L01", "DL083:RN" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, new Dictionary<string, IFeatureClass>(), RuleType.通用类表内逻辑性检查,
+                    Rules("BN002", "BN003", "DL010", "DL023", "DL042", "DL057", "BN005", "DL083"))));
+        }
+
+        [Fact]
         public void DDTC20X_weighs_the_parts_inside_and_outside_NYZXMTB_against_200_m2()
         {
             var p = new RulePackage();

@@ -113,8 +113,8 @@ CREATE TABLE DTBCZCDYDGX (BSM TEXT, CZCLX TEXT);";
             var r = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
             {
                 ["BSM"] = bsm, ["TBBSM"] = task, ["DLBM"] = dlbm, ["ZZSXDM"] = dlbm.StartsWith("01") ? "LS" : "",
-                ["TBXHDM"] = "", ["GDLX"] = dlbm.StartsWith("01") ? "TT" : "", ["CZCSXM"] = "", ["DDTCBZ"] = "",
-                ["DDTCMC"] = "", ["KCDLBM"] = "", ["YDYHFL"] = "", ["CZCTBBH"] = "", ["BZ"] = "", ["TBYBH"] = "",
+                ["TBXHDM"] = "", ["GDLX"] = dlbm.StartsWith("01") ? "TT" : "", ["CZCSXM"] = "", ["DDTCBZ"] = "一般地类",
+                ["DDTCMC"] = "一般地类", ["KCDLBM"] = "", ["YDYHFL"] = "", ["CZCTBBH"] = "", ["BZ"] = "", ["TBYBH"] = "",
                 ["SFGX"] = "整图斑变更", ["TBMJ"] = area, ["TBLX"] = "", ["SFJZ"] = "是", ["egeometry"] = Json(ring)
             };
             foreach (var (col, val) in set) r[col] = val;
