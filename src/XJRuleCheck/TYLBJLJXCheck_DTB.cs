@@ -271,9 +271,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                 List<string> SubtablesNames = new List<string> { "DTBLSYDGX", "DTBGFBQGX", "DTBTTQGX", "DTBCCWJQGX", "DTBLMFWGX" };
                 foreach (var name in SubtablesNames)
                 {
-                    // This query has no TBBSM filter, so it checks every row of each subtable in
-                    // the database.
-                    Sql = $@"SELECT BSM FROM {name} WHERE BSM NOT IN (SELECT BSM FROM DTBDLTBGX WHERE DDTCBZ is not null and DDTCBZ<>'' and DDTCBZ<>'一般地类')";
+                    // Only subtable rows of this task's patches are checked.
+                    Sql = $@"SELECT BSM FROM {name} WHERE BSM IN (SELECT BSM FROM DTBDLTBGX WHERE TBBSM='{EscapeSql(TBBSM)}') AND BSM NOT IN (SELECT BSM FROM DTBDLTBGX WHERE DDTCBZ is not null and DDTCBZ<>'' and DDTCBZ<>'一般地类')";
                     var data = CheckHelper.SQLiteDBOperate.Instance.ExceDataTable(SourcePath, Sql, "");
                     // An empty subtable moves on to the next one instead of ending the rule.
                     if (data == null || data.Rows.Count <= 0) continue;
@@ -1615,7 +1614,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         }
                         geojsonOflnanAndpdOflnan = CommonHelper.Union(gxgdnotinJsonOflnan, geojsonofpdOflnan);
                     }
-                    if (gxgdnotinJsonOflnan == null && geojsonofpdOflnan != null && !geojsonofpdOflnan.IsEmpty)
+                    if (gxgdnotinJsonOflnan.IsEmpty && geojsonofpdOflnan != null && !geojsonofpdOflnan.IsEmpty)
                     {
                         if (geojsonofpdOflnan.SpatialReference == null)
                         {
@@ -2102,9 +2101,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
 
                         }
 
-                        // The argument order gives the part of the management-area union not
-                        // covered by the patch. Its parts of 200 or more drive GFBQ202.
-                        IGeometry geometryIsnot = CommonHelper.Difference(geometryJsonComparision, geometry);
+                        // The part of the patch outside the management-area union. Its parts of
+                        // 200 or more drive GFBQ202.
+                        IGeometry geometryIsnot = CommonHelper.Difference(geometry, geometryJsonComparision);
                         if (geometryIsnot != null && !geometryIsnot.IsEmpty)
                         {
                             geometryIsnot.Project(((IGeoDataset)dltb).SpatialReference);

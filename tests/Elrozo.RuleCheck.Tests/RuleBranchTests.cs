@@ -101,13 +101,34 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
+        public void Cross_table_rules_keep_to_the_task_the_slope_and_the_patch_outside_NYZXMTB()
+        {
+            const string T2 = "340100RW0002";
+            var p = new RulePackage();
+            p.Parcel("S1", Rect(0, 0, 40)).Sql("INSERT INTO DTBLSYDGX VALUES ('S1', 'S1')")  // uncoded patch in DTBLSYDGX: DDTC101
+             .Parcel("S2", Rect(0, 100, 40), "0101", T2)                                     // task T2 has no such row
+             .Parcel("H0", Rect(100, 0, 40), "0404")                                         // in LNGDFW: LHGD101
+             .Parcel("H5", Rect(200, 0, 40), "0404")                                         // in LNGDFW, but all of grade-5 slope
+             .Parcel("GI", Rect(320, 20, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")) // inside a larger NYZXMTB: GFBQ201
+             .Parcel("GO", Rect(400, 20, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")); // wholly outside: GFBQ202
+            p.Layer("JC_DLTB", "DLBM", Zone, (Rect(-50, -50, 500, 300), "0101"));
+            p.Layer("LNGDFW", null, Zone, (Rect(90, -10, 160, 60), null));
+            p.Layer("SJXF_PDT", "PDJB", Zone, (Rect(195, -5, 50), "5"));
+            p.Layer("NYZXMTB", null, Zone, (Rect(300, 0, 80), null));
+            var rules = Rules("DDTC101", "LHGXGCGD", "DDTC20X");
+            Assert.Equal(new[] { "DDTC101:S1", "GFBQ201:GI", "GFBQ202:GO", "LHGD101:H0" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, rules)));
+            Assert.Empty(Findings(RuleCheckOpertion_DTB.StartCheck(T2, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, rules)));
+        }
+
+        [Fact]
         public void DDTC20X_weighs_the_parts_inside_and_outside_NYZXMTB_against_200_m2()
         {
             var p = new RulePackage();
-            p.Parcel("IN", Rect(0, 0, 40), "0201", T, ("DDTCBZ", "1302"))          // 800 m2 inside: GFBQ201
+            p.Parcel("IN", Rect(0, 0, 40), "0201", T, ("DDTCBZ", "1302"))          // 800 m2 inside and outside: GFBQ201, GFBQ202
              .Parcel("IN0601", Rect(100, 0, 40), "0601", T, ("DDTCBZ", "1302"))    // industrial land may lie inside
-             .Parcel("EDGE", Rect(200, 0, 40), "0201", T, ("DDTCBZ", "1302"))      // 160 m2 inside
-             .Parcel("OUT", Rect(300, 0, 40), "0201", T, ("DDTCBZ", "1302"))       // project 1200 m2 beyond: GFBQ202
+             .Parcel("EDGE", Rect(200, 0, 40), "0201", T, ("DDTCBZ", "1302"))      // 160 m2 inside, 1440 m2 outside: GFBQ202
+             .Parcel("OUT", Rect(300, 0, 40), "0201", T, ("DDTCBZ", "1302"))       // 1440 m2 outside: GFBQ202
              .Parcel("OUT0204", Rect(400, 0, 40), "0204", T, ("DDTCBZ", "1302"))   // 0204 is on the list
              .Parcel("TTQ", Rect(500, 0, 40), "0601", T, ("DDTCBZ", "1303"))       // 800 m2 outside: TTQ203
              .Parcel("TTQIN", Rect(600, 0, 40), "0601", T, ("DDTCBZ", "1303"))
@@ -115,7 +136,7 @@ namespace Elrozo.RuleCheck.Tests
             p.Layer("NYZXMTB", null, Zone, (Rect(0, 0, 20, 40), null), (Rect(100, 0, 20, 40), null), (Rect(200, 0, 4, 40), null),
                 (Rect(270, 0, 34, 40), null), (Rect(370, 0, 34, 40), null), (Rect(500, 0, 20, 40), null), (Rect(600, 0, 40), null));
             p.Layer("JC_DLTB", "DLBM", Zone, (Rect(-50, -50, 900, 150), "0101"));
-            Assert.Equal(new[] { "GFBQ201:IN", "GFBQ202:OUT", "TTQ203:TTQ" },
+            Assert.Equal(new[] { "GFBQ201:IN", "GFBQ202:EDGE", "GFBQ202:IN", "GFBQ202:OUT", "TTQ203:TTQ" },
                 Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, Rules("DDTC20X"))));
         }
     }

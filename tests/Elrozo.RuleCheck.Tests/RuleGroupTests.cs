@@ -27,7 +27,7 @@ namespace Elrozo.RuleCheck.Tests
              .Parcel("D1", Rect(0, 100, 40)).Photos("D1")
              .Parcel("D2", Rect(20, 120, 40)).Photos("D2")                            // D1 and D2 overlap: TX001
              .Parcel("E", Rect(100, 100, 40), "0201", T, ("ZZSXDM", "JKHF"))          // half in GDHFSX: HFSX001
-             .Parcel("F", Rect(200, 100, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")) // half in NYZXMTB: GFBQ201
+             .Parcel("F", Rect(200, 100, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")) // in NYZXMTB: GFBQ201
              .Parcel("G", Rect(1000, 0, 40)).Photos("G")                              // outside JC_XZQ: XZQ001
              .Parcel("I", Rect(300, 100, 40), "0101", T, ("TBXHDM", "HDGD"), ("ZZSXDM", "WG")).Photos("I") // XH001, HDGD001
              .Task(Rect(-10, -10, 360, 200))                                          // larger than its parcels: TX012
@@ -49,7 +49,7 @@ namespace Elrozo.RuleCheck.Tests
             p.Layer("LNGDFW", null, Zone, (Rect(-5, -5, 50), null), (Rect(295, 95, 50), null));
             p.Layer("SJXF_PDT", "PDJB", Zone, (Rect(-5, -5, 50), "5"));
             p.Layer("GDHFSX", "ZZSXDM", Zone, (Rect(100, 100, 20, 40), "JKHF"));
-            p.Layer("NYZXMTB", null, Zone, (Rect(200, 100, 20, 40), null));
+            p.Layer("NYZXMTB", null, Zone, (Rect(200, 100, 40), null));
             return p;
         });
 
