@@ -939,6 +939,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                     // The JSON geometry is read as 4490 and projected into the cultivated-history
                     // system. queryOldArea is therefore in that system's units.
                     geometry = GeometryConvertHelper.ConverJsonToIGeoemtry(dr["egeometry"].ToString(), esriGeometryType.esriGeometryPolygon, 4490);
+                    queryspatialRef = ((IGeoDataset)LNGDFW).SpatialReference;
                     geometry.Project(queryspatialRef);
 
                     //地类斑图斑的面积
@@ -1015,8 +1016,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                     }
 
                     #endregion
-                    // From here queryspatialRef refers to the base land-class layer, and the patch
-                    // is reprojected into it. Empty reference systems set below take this system.
+                    // For the rest of this row queryspatialRef refers to the base land-class layer,
+                    // and the patch is reprojected into it. Empty reference systems set below take
+                    // this system.
                     queryspatialRef = ((IGeoDataset)JC_DLTY).SpatialReference;
                     geometry.Project(queryspatialRef);
                     #region 解析数据
