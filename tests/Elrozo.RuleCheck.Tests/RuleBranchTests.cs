@@ -73,13 +73,62 @@ namespace Elrozo.RuleCheck.Tests
         }
 
         [Fact]
+        public void Table_rules_read_NULL_as_empty_and_take_the_codes_their_messages_allow()
+        {
+            var p = new RulePackage();
+            p.Parcel("OK", Rect(0, 0, 40))
+             .Parcel("ZN", Rect(100, 0, 40), "0101", T, ("ZZSXDM", "WG"))                  // name NULL: BN002
+             .Parcel("ZB", Rect(200, 0, 40), "0201", T, ("ZZSXDM", null))                  // code and name NULL
+             .Parcel("XN", Rect(300, 0, 40), "0101", T, ("TBXHDM", "HDGD"))                // name NULL: BN003
+             .Parcel("GN", Rect(400, 0, 40), "0101", T, ("GDLX", null))                    // DL010
+             .Parcel("KN", Rect(500, 0, 40), "0201K", T, ("ZZSXDM", null))                 // DL023
+             .Parcel("KJ", Rect(600, 0, 40), "0201K", T, ("ZZSXDM", "JKHF"))
+             .Parcel("CN", Rect(700, 0, 40), "0601", T, ("CZCSXM", null))                  // DL042
+             .Parcel("C1", Rect(800, 0, 40), "0601", T, ("CZCSXM", "201"))
+             .Parcel("L04", Rect(900, 0, 40), "0404", T, ("TBXHDM", "LJTM"))               // 0404 and 0404A may be LJTM
+             .Parcel("L04A", Rect(1000, 0, 40), "0404A", T, ("TBXHDM", "LJTM"))
+             .Parcel("L01", Rect(1100, 0, 40), "0101", T, ("TBXHDM", "LJTM"))              // DL057
+             .Parcel("EE", Rect(1200, 0, 40), "0201", T, ("DDTCBZ", ""), ("DDTCMC", ""))   // BN005
+             .Parcel("NN", Rect(1300, 0, 40), "0201", T, ("DDTCBZ", null), ("DDTCMC", null)) // BN005
+             .Parcel("LS", Rect(1400, 0, 40), "0201", T, ("DDTCBZ", "1301"), ("DDTCMC", "临时用地"))
+             .Parcel("RN", Rect(1500, 0, 40), "1001", T, ("DDTCBZ", null), ("DDTCMC", null)) // DL083 and BN005
+             .Parcel("R5", Rect(1600, 0, 40), "1003", T, ("DDTCBZ", "1305"), ("DDTCMC", "路面范围"))
+             .Sql("UPDATE DTBDLTBGX SET ZZSXMC = NULL WHERE BSM IN ('ZN', 'ZB')").Sql("UPDATE DTBDLTBGX SET TBXHMC = NULL WHERE BSM = 'XN'");
+            Assert.Equal(new[] { "BN002:ZN", "BN003:XN", "BN005:EE", "BN005:NN", "BN005:RN", "DL010:GN", "DL023:KN", "DL042:CN",
+                    "DL057:L01", "DL083:RN" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, new Dictionary<string, IFeatureClass>(), RuleType.通用类表内逻辑性检查,
+                    Rules("BN002", "BN003", "DL010", "DL023", "DL042", "DL057", "BN005", "DL083"))));
+        }
+
+        [Fact]
+        public void Cross_table_rules_keep_to_the_task_the_slope_and_the_patch_outside_NYZXMTB()
+        {
+            const string T2 = "340100RW0002";
+            var p = new RulePackage();
+            p.Parcel("S1", Rect(0, 0, 40)).Sql("INSERT INTO DTBLSYDGX VALUES ('S1', 'S1')")  // uncoded patch in DTBLSYDGX: DDTC101
+             .Parcel("S2", Rect(0, 100, 40), "0101", T2)                                     // task T2 has no such row
+             .Parcel("H0", Rect(100, 0, 40), "0404")                                         // in LNGDFW: LHGD101
+             .Parcel("H5", Rect(200, 0, 40), "0404")                                         // in LNGDFW, but all of grade-5 slope
+             .Parcel("GI", Rect(320, 20, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")) // inside a larger NYZXMTB: GFBQ201
+             .Parcel("GO", Rect(400, 20, 40), "0201", T, ("DDTCBZ", "1302"), ("DDTCMC", "光伏板区")); // wholly outside: GFBQ202
+            p.Layer("JC_DLTB", "DLBM", Zone, (Rect(-50, -50, 500, 300), "0101"));
+            p.Layer("LNGDFW", null, Zone, (Rect(90, -10, 160, 60), null));
+            p.Layer("SJXF_PDT", "PDJB", Zone, (Rect(195, -5, 50), "5"));
+            p.Layer("NYZXMTB", null, Zone, (Rect(300, 0, 80), null));
+            var rules = Rules("DDTC101", "LHGXGCGD", "DDTC20X");
+            Assert.Equal(new[] { "DDTC101:S1", "GFBQ201:GI", "GFBQ202:GO", "LHGD101:H0" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, rules)));
+            Assert.Empty(Findings(RuleCheckOpertion_DTB.StartCheck(T2, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, rules)));
+        }
+
+        [Fact]
         public void DDTC20X_weighs_the_parts_inside_and_outside_NYZXMTB_against_200_m2()
         {
             var p = new RulePackage();
-            p.Parcel("IN", Rect(0, 0, 40), "0201", T, ("DDTCBZ", "1302"))          // 800 m2 inside: GFBQ201
+            p.Parcel("IN", Rect(0, 0, 40), "0201", T, ("DDTCBZ", "1302"))          // 800 m2 inside and outside: GFBQ201, GFBQ202
              .Parcel("IN0601", Rect(100, 0, 40), "0601", T, ("DDTCBZ", "1302"))    // industrial land may lie inside
-             .Parcel("EDGE", Rect(200, 0, 40), "0201", T, ("DDTCBZ", "1302"))      // 160 m2 inside
-             .Parcel("OUT", Rect(300, 0, 40), "0201", T, ("DDTCBZ", "1302"))       // project 1200 m2 beyond: GFBQ202
+             .Parcel("EDGE", Rect(200, 0, 40), "0201", T, ("DDTCBZ", "1302"))      // 160 m2 inside, 1440 m2 outside: GFBQ202
+             .Parcel("OUT", Rect(300, 0, 40), "0201", T, ("DDTCBZ", "1302"))       // 1440 m2 outside: GFBQ202
              .Parcel("OUT0204", Rect(400, 0, 40), "0204", T, ("DDTCBZ", "1302"))   // 0204 is on the list
              .Parcel("TTQ", Rect(500, 0, 40), "0601", T, ("DDTCBZ", "1303"))       // 800 m2 outside: TTQ203
              .Parcel("TTQIN", Rect(600, 0, 40), "0601", T, ("DDTCBZ", "1303"))
@@ -87,7 +136,7 @@ namespace Elrozo.RuleCheck.Tests
             p.Layer("NYZXMTB", null, Zone, (Rect(0, 0, 20, 40), null), (Rect(100, 0, 20, 40), null), (Rect(200, 0, 4, 40), null),
                 (Rect(270, 0, 34, 40), null), (Rect(370, 0, 34, 40), null), (Rect(500, 0, 20, 40), null), (Rect(600, 0, 40), null));
             p.Layer("JC_DLTB", "DLBM", Zone, (Rect(-50, -50, 900, 150), "0101"));
-            Assert.Equal(new[] { "GFBQ201:IN", "GFBQ202:OUT", "TTQ203:TTQ" },
+            Assert.Equal(new[] { "GFBQ201:IN", "GFBQ202:EDGE", "GFBQ202:IN", "GFBQ202:OUT", "TTQ203:TTQ" },
                 Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, Rules("DDTC20X"))));
         }
     }
