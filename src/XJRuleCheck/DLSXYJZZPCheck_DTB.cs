@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Timers;
 
 namespace Elrozo.RuleCheck.XJRuleCheck
@@ -400,6 +401,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                             union = union.Union(feature.ShapeCopy) as ITopologicalOperator;
                         }
                     }
+                    Marshal.ReleaseComObject(featureCursor);
                     IGeometry aGeometry = null;
                     double alrMj = 0;
                     var geo = union as IGeometry;
@@ -465,7 +467,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             {
                 // The subquery adds up the change area of records where the planting code,
                 // refinement code and land class are all unchanged. For the listed codes ending in
-                // A it also tests substr(BGHDLBM,0,4) against BGQDLBM. Because B.MJ/A.TBMJ is
+                // A it also tests substr(BGHDLBM,1,4) against BGQDLBM. Because B.MJ/A.TBMJ is
                 // tested in WHERE, parcels with no matching records have a null ratio and drop
                 // out, so the LEFT JOIN acts as an inner join. A parcel is reported when the
                 // unchanged share is above 0.9, for example 95 out of 100, and SFGX is not 未变更.
@@ -474,7 +476,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                                     FROM DTBDLTBGX A
                                     LEFT JOIN (SELECT BGHTBBSM,SUM(TBBGMJ) AS MJ FROM DTBDLTBGXGC S where S.BGHZZSXDM=S.BGQZZSXDM 
                                     AND S.BGHTBXHDM=S.BGQTBXHDM 
-                                    AND (S.BGQDLBM=s.BGHDLBM or (s.BGHDLBM in ('0404A','1001A','1002A','1003A','1004A') and substr(BGHDLBM,0,4)=S.BGQDLBM))
+                                    AND (S.BGQDLBM=s.BGHDLBM or (s.BGHDLBM in ('0404A','1001A','1002A','1003A','1004A') and substr(BGHDLBM,1,4)=S.BGQDLBM))
                                     group by BGHTBBSM) B
                                     ON A.BSM=B.BGHTBBSM
                                     where A.TBBSM='{EscapeSql(TBBSM)}'
@@ -633,9 +635,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             try
             {
                 // A parcel is reported when SFGX is 未变更, WBGYY is not one of the listed codes, and
-                // WBGYY is shorter than 5 characters once spaces are removed. A listed code such
+                // WBGYY is null or shorter than 5 characters once spaces are removed. A listed code such
                 // as J1 is accepted even though it has only 2 characters.
-                var excSql = $@"SELECT BSM FROM DTBDLTBGX WHERE TBBSM='{EscapeSql(TBBSM)}'and dlbm not like '99%' and SFGX='未变更' AND (WBGYY IS NULL OR length(replace(WBGYY,' ',''))<5) and WBGYY not in('J1','J2','J3','J4','J5','J6','J7','J8','J9','G1','G2','G3','G4','G5')";
+                var excSql = $@"SELECT BSM FROM DTBDLTBGX WHERE TBBSM='{EscapeSql(TBBSM)}'and dlbm not like '99%' and SFGX='未变更' AND (WBGYY IS NULL OR length(replace(WBGYY,' ',''))<5) and ifnull(WBGYY,'') not in('J1','J2','J3','J4','J5','J6','J7','J8','J9','G1','G2','G3','G4','G5')";
                 var dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, excSql);
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -1195,10 +1197,9 @@ namespace Elrozo.RuleCheck.XJRuleCheck
 
 
                     spatialFilter.Geometry = parttbGeo;
-                    // The where clause is cleared so that every intersecting base parcel counts,
-                    // whatever its land class. This differs from JZ008, which counts only base
-                    // parcels with a different class.
-                    spatialFilter.WhereClause = null;
+                    // As in JZ008, only base parcels whose DLBM differs from this parcel's code
+                    // count, so the overlap measures the changed part.
+                    spatialFilter.WhereClause = $"DLBM<>'{EscapeSql(row["dlbm"].ToString())}'";
 
                     featureCursor = dotFeatureClass.Search(spatialFilter, true);
 
@@ -1214,6 +1215,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                             union = union.Union(feature.ShapeCopy) as ITopologicalOperator;
                         }
                     }
+                    Marshal.ReleaseComObject(featureCursor);
                     IGeometry aGeometry = null;
                     double alrMj = 0;
                     var geo = union as IGeometry;
@@ -1859,6 +1861,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                             union = union.Union(feature.ShapeCopy) as ITopologicalOperator;
                         }
                     }
+                    Marshal.ReleaseComObject(featureCursor);
                     IGeometry aGeometry = null;
                     double alrMj = 0;
                     var geo = union as IGeometry;

@@ -90,5 +90,23 @@ namespace Elrozo.RuleCheck.Tests
             Assert.Equal(new[] { "GFBQ201:IN", "GFBQ202:OUT", "TTQ203:TTQ" },
                 Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.通用类表间逻辑性检查, Rules("DDTC20X"))));
         }
+
+        [Fact]
+        public void JZ009_JZ013_and_JZ015_judge_the_unchanged_and_the_changed_part_of_a_parcel()
+        {
+            var p = new RulePackage();
+            p.Parcel("SAME", Rect(300, 0, 40), "0404A")                                  // 0404 -> 0404A counts as unchanged: JZ009
+             .Sql("UPDATE DTBDLTBGXGC SET BGQDLBM = '0404' WHERE BGHTBBSM = 'SAME'")
+             .Parcel("NOWHY", Rect(400, 0, 40), "0101", T, ("SFGX", "未变更"))             // no reason given: JZ013
+             .Parcel("J1", Rect(500, 0, 40), "0101", T, ("SFGX", "未变更"), ("WBGYY", "J1"))
+             .Parcel("HALF", Rect(0, 0, 40))                                             // half on a 0201 base parcel: JZ015
+             .Parcel("KEPT", Rect(100, 0, 40))                                           // all on 0101
+             .Parcel("MOVED", Rect(200, 0, 40));                                         // all on 0201
+            p.Layer("JC_DLTB", "DLBM", Zone, (Rect(0, 0, 20, 40), "0101"), (Rect(20, 0, 20, 40), "0201"),
+                (Rect(100, 0, 40), "0101"), (Rect(200, 0, 40), "0201"));
+            Assert.Equal(new[] { "JZ009:SAME", "JZ013:NOWHY", "JZ015:HALF" },
+                Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.地类属性与举证照片逻辑性检查, Rules("JZ009", "JZ013", "JZ015"))));
+        }
+
     }
 }
