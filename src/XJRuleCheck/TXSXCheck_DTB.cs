@@ -1192,11 +1192,12 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         object after = Type.Missing;
                         geoBag.AddGeometry(pFeature.ShapeCopy, ref before, ref after);
                     }
+                    Marshal.ReleaseComObject(cursor);
                     mergeGeo.ConstructUnion(geoBag as IEnumGeometry);
                     IGeometry xzqRelateGeo = mergeGeo as IGeometry;
-                    // The polygon is reported only when it does not intersect the unioned
-                    // administrative areas at all.
-                    var result_Contains = CommonHelper.IsInterSect(xzqRelateGeo, sourceGeo);
+                    // The polygon is reported when it does not lie wholly inside the unioned
+                    // administrative areas.
+                    var result_Contains = CommonHelper.IsContains(xzqRelateGeo, sourceGeo);
                     if (!result_Contains)
                     {
                         RuleEntity ruleEntity = new RuleEntity

@@ -108,5 +108,14 @@ namespace Elrozo.RuleCheck.Tests
                 Findings(RuleCheckOpertion_DTB.StartCheck(T, p.Db, p.Open(), RuleType.地类属性与举证照片逻辑性检查, Rules("JZ009", "JZ013", "JZ015"))));
         }
 
+        [Fact]
+        public void TX029_reports_parcels_not_wholly_inside_the_administrative_area()
+        {
+            var p = new RulePackage();
+            p.Parcel("IN", Rect(0, 0, 40)).Parcel("CROSS", Rect(430, 0, 40)).Parcel("OUT", Rect(1000, 0, 40));
+            p.Layer("JC_XZQ", null, Zone, (Rect(-50, -50, 500, 300), null));
+            Assert.Equal(new[] { "TX029:CROSS", "TX029:OUT" },
+                Findings(new TXSXCheck_DTB { TBBSM = T, SourcePath = p.Db, DicFeatureClass = p.Open() }.TX029()));
+        }
     }
 }
