@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Elrozo.RuleCheck.XJRuleCheck
 {
@@ -1084,6 +1085,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                     {
                         pGeometryCollection.AddGeometry(feature.ShapeCopy);
                     }
+                    Marshal.ReleaseComObject(cursor);
                     // All matching extent features are merged first, so an overlap spread over
                     // several features is measured as a whole.
                     pUnion.ConstructUnion(pGeometryCollection as IEnumGeometry);
@@ -1204,6 +1206,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         {
                             pGeometryCollection.AddGeometry(feature.ShapeCopy);
                         }
+                        Marshal.ReleaseComObject(cursor);
                         pUnion.ConstructUnion(pGeometryCollection as IEnumGeometry);
                         IGeometry temppGeometry = pUnion as IGeometry;
                         IGeometry intersectGeometry = CommonHelper.InterSect(temppGeometry, g);
@@ -1323,6 +1326,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         {
                             pGeometryCollection.AddGeometry(feature.ShapeCopy);
                         }
+                        Marshal.ReleaseComObject(cursor);
                         pUnion.ConstructUnion(pGeometryCollection as IEnumGeometry);
                         IGeometry temppGeometry = pUnion as IGeometry;
                         // DifferenceWithSingle returns the pieces of the parcel that lie outside
@@ -1430,6 +1434,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         {
                             pGeometryCollection.AddGeometry(feature.ShapeCopy);
                         }
+                        Marshal.ReleaseComObject(cursor);
                         pUnion.ConstructUnion(pGeometryCollection as IEnumGeometry);
                         IGeometry temppGeometry = pUnion as IGeometry;
                         listGeometry = CommonHelper.DifferenceWithSingle(g, temppGeometry);
@@ -1542,6 +1547,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                     {
                         pGeometryCollection.AddGeometry(feature.ShapeCopy);
                     }
+                    Marshal.ReleaseComObject(cursor);
                     pUnion.ConstructUnion(pGeometryCollection as IEnumGeometry);
                     IGeometry temppGeometry = pUnion as IGeometry;
                     IGeometry intersectGeometry = CommonHelper.InterSect(temppGeometry, g);
@@ -1587,8 +1593,8 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         /// <returns></returns>
         public List<RuleEntity> CZC506()
         {
-            // CZC506 checks second-survey overlaps against a threshold of 30. Its query selects
-            // parcels labelled 203, not the unlabelled parcels its summary describes.
+            // CZC506 checks second-survey overlaps against a threshold of 30. Like CZC505, its
+            // query selects the unlabelled parcels (CZCSXM empty or NULL).
             List<RuleEntity> result = new List<RuleEntity>();
 
             RuleEntity entity = new RuleEntity()
@@ -1621,7 +1627,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                 if (TDYD_XZ.Fields.FindField("CZSX") == -1) throw new Exception("“下发城镇村等用地”参考图层 未包含CZSX字段");
                 // This exclusion list includes the A-suffixed linear codes, in a different order
                 // from the shared filter above. '1004A' is still not excluded.
-                string sql = $"select bsm,egeometry from dtbdltbgx where tbbsm = '{TBBSM?.Replace("'", "''")}' and dlbm not in ('05H1','0508','0601','0602','0603','0701','0702','08H1','08H2','08H2A','0809','0810','0810A','09','1004','1005','1201','1001','1001A','1002','1002A','1003','1003A','1007','1008','1009','1109') and dlbm not like '88%' and dlbm not like '99%' and czcsxm='203'";
+                string sql = $"select bsm,egeometry from dtbdltbgx where tbbsm = '{TBBSM?.Replace("'", "''")}' and dlbm not in ('05H1','0508','0601','0602','0603','0701','0702','08H1','08H2','08H2A','0809','0810','0810A','09','1004','1005','1201','1001','1001A','1002','1002A','1003','1003A','1007','1008','1009','1109') and dlbm not like '88%' and dlbm not like '99%' and (czcsxm='' or czcsxm is null)";
                 var dt = SQLiteDBOperate.Instance.ExceDataTable(SourcePath, sql);
                 if (dt == null || dt.Rows.Count <= 0) return result;
 
@@ -1650,6 +1656,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                         {
                             pGeometryCollection.AddGeometry(feature.ShapeCopy);
                         }
+                        Marshal.ReleaseComObject(cursor);
                         pUnion.ConstructUnion(pGeometryCollection as IEnumGeometry);
                         IGeometry temppGeometry = pUnion as IGeometry;
                         IGeometry intersectGeometry = CommonHelper.InterSect(temppGeometry, g);
