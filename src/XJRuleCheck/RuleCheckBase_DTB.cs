@@ -59,7 +59,7 @@ namespace Elrozo.RuleCheck.XJRuleCheck
 
         /// <summary>
         /// Order matters: the connection must be open before WJMetadata and bgfw are read, and
-        /// Check closes it in its finally block.
+        /// Check closes it in its finally block (or the catch below if reading them throws).
         /// </summary>
         protected List<RuleEntity> StartCheck(string sourePath, IWorkspace workSpace, List<string> ruleNames)
         {
@@ -67,15 +67,23 @@ namespace Elrozo.RuleCheck.XJRuleCheck
             Workspace = workSpace as IFeatureWorkspace;
 
             OpenConnection(sourePath);
-            var dt = mdbHelper.ExecuteDataTable("select * from WJMetadata");
-            if (dt != null && dt.Rows.Count > 0)
+            try
             {
-                // Only the first metadata row is used; with no rows Wkid stays at its previous
-                // value (0 on a new instance).
-                Wkid = Convert.ToInt32(dt.Rows[0]["WKID"]);
+                var dt = mdbHelper.ExecuteDataTable("select * from WJMetadata");
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    // Only the first metadata row is used; with no rows Wkid stays at its previous
+                    // value (0 on a new instance).
+                    Wkid = Convert.ToInt32(dt.Rows[0]["WKID"]);
 
+                }
+                ConvertBGFW();
             }
-            ConvertBGFW();
+            catch
+            {
+                DisposeConnect();
+                throw;
+            }
             return Check(ruleNames);
         }
 
@@ -96,13 +104,21 @@ namespace Elrozo.RuleCheck.XJRuleCheck
         protected List<RuleEntity> StartCheck(string sourePath, Dictionary<string, IFeatureClass> workspace, List<string> ruleNames)
         {
 
-            // Opens the same file both as an Access workspace and as a data connection.
+            // Opens the same file both as an Access workspace and as a data connection; the
+            // workspace is released once the rules have run.
             sourceWorkSpace = OpenWorkspace(sourePath);
             Workspace = sourceWorkSpace as IFeatureWorkspace;
             SourcePath = sourePath;
             DicFeatureClass = workspace;
-            OpenConnection(sourePath);
-            return Check(ruleNames);
+            try
+            {
+                OpenConnection(sourePath);
+                return Check(ruleNames);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(sourceWorkSpace);
+            }
         }
 
         protected List<RuleEntity> StartCheck(IWorkspace workspace, List<string> ruleNames,List<string> layerNames, List<string> dataSetNames)

@@ -43,13 +43,13 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                 foreach (var basicData in lstBasicDataInfo)
                 {
                     var workspaceAPI = new WorkspaceAPI(basicData.WorkspacePath, basicData.WorkspaceType);
+                    // Listed before its classes are opened, so finally closes it if an open or a key fails.
+                    lstWorkspace.Add(workspaceAPI);
                     foreach (var item in basicData.FeatureClassName)
                     {
                         // Dictionary.Add throws if two data sources use the same key.
                         dicFeatureclass.Add(item.Key, workspaceAPI.OpenFeatureClass(item.Value).FeatureClass);
                     }
-
-                    lstWorkspace.Add(workspaceAPI);
                 }
 
                 foreach (var ruleType in ruleTypes)
@@ -149,12 +149,11 @@ namespace Elrozo.RuleCheck.XJRuleCheck
                 foreach (var basicData in lstBasicDataInfo)
                 {
                     var workspaceAPI = new WorkspaceAPI(basicData.WorkspacePath, basicData.WorkspaceType);
+                    lstWorkspace.Add(workspaceAPI);
                     foreach (var item in basicData.FeatureClassName)
                     {
                         dicFeatureclass.Add(item.Key, workspaceAPI.OpenFeatureClass(item.Value).FeatureClass);
                     }
-
-                    lstWorkspace.Add(workspaceAPI);
                 }
 
                 foreach (var ruleType in ruleTypes)
